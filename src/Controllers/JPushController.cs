@@ -1,0 +1,69 @@
+using cn.jpush.api.push;
+using cn.jpush.api.util;
+using NorreLia.Net.LibClass;
+using NorreLia.Net.Models;
+using System.Web;
+using System.Web.Http;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using cn.jpush.api.common.resp;
+using cn.jpush.api.device;
+
+namespace NorreLia.Net.Controllers
+{
+    public class JPushController : ApiAuthController
+    {
+        /// <summary>
+        /// 增加当前用户PushID设备
+        /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [SQLCheckFilter]
+        public object add_push_id(JObject obj)
+        {
+            DataResult DT = new DataResult();
+            dynamic data = obj;
+            string Str = data.id;
+            string Str2 = data.phoneName;
+            string Str3 = data.phoneModel;
+            string Str4 = data.phoneVersion;
+            if (string.IsNullOrEmpty(Str))
+                return ApiCode.Code1003(DT);
+           
+            string CurUser = Request.Headers.Authorization.Scheme;
+            DT= JPushLib.AddPushID(Str,Str2,Str3,Str4, CurUser);
+            return DT;
+        }
+
+        /// <summary>
+        /// 获取PushID设备集合
+        /// </summary>
+        /// <returns></returns>
+        [HttpGet]
+        public object get_push_all()
+        {
+            return JPushLib.GetPushAll();
+        }
+
+        /// <summary>
+        /// 消息通知调用
+        /// </summary>
+        /// <returns></returns>
+        [HttpPost]
+        [SQLCheckFilter]
+        public object send_push_msg(JObject obj)
+        {
+            DataResult DT = new DataResult();
+            dynamic data = obj;
+            string Str = data.id;
+            string Str2 = data.message;
+            if (string.IsNullOrEmpty(Str))
+                return ApiCode.Code1003(DT);
+
+            string CurUser = Request.Headers.Authorization.Scheme;
+            DT = JPushLib.SendMessageForID(Str, Str2, CurUser);
+            return DT;
+        }
+    }
+}

@@ -1,0 +1,87 @@
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Web.Http;
+using NorreLia.Net.LibClass;
+using NorreLia.Net.Models;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace NorreLia.Net.Controllers
+{
+    public class PermisController : ApiAuthController
+    {
+        /// <summary>
+        /// 获取所有权限 扩展模块tabel集合
+        /// </summary>
+        /// <returns></returns>
+        [HttpPost]
+        public object get_addin_module()
+        {
+            string CurUser = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.GetAddinModule(CurUser);
+            return DT;
+        }
+
+        /// <summary>
+        /// 获取所有权限 主页定义集合
+        /// </summary>
+        /// <returns></returns>
+        [HttpPost]
+        public object get_equip_pages()
+        {
+            string CurUser = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.GetEquipPages(CurUser);
+            return DT;
+        }
+
+        /// <summary>
+        /// 获取当前权限列表
+        /// </summary>
+        /// <returns></returns>
+        [HttpPost]
+        public object get_user_item()
+        {
+            string CurUser = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.UserItemList(CurUser);
+            return DT;
+        }
+
+        /// <summary>
+        /// 增加Web权限
+        /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [SQLCheckFilter]
+        public object add_role_system(JObject obj)
+        {
+            DataResult DT = new DataResult();
+            dynamic data = obj;
+            string Str = data.update;
+            if (string.IsNullOrEmpty(Str))
+                return ApiCode.Code1003(DT);
+
+            DT = PermissionLib.AddWebRole(Str.ToString(), "GWAddinModule");
+            return DT;
+        }
+
+        /// <summary>
+        /// 增加Web权限
+        /// </summary>
+        /// <param name="obj"></param>
+        /// <returns></returns>
+        [HttpPost]
+        [SQLCheckFilter]
+        public object add_role_custom(JObject obj)
+        {
+            DataResult DT = new DataResult();
+            dynamic data = obj;
+            string Str = data.update;
+            if (string.IsNullOrEmpty(Str))
+                return ApiCode.Code1003(DT);
+
+            DT = PermissionLib.AddWebRole(Str.ToString(), "GWEquipPages");
+            return DT;
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using NorreLia.Net.LibClass;
+using NorreLia.Net.Models;
+using Newtonsoft.Json.Linq;
+using System.Web.Http;
+
+namespace NorreLia.Net.Controllers
+{
+    public class VideoController : ApiAuthController
+    {
+        /// <summary>
+        /// 获取视频播放的配置
+        /// </summary>
+        [HttpPost]
+        [SQLCheckFilter]
+        public object video_config()
+        {
+            string json = Request.Headers.Authorization.Scheme;
+            object resultBack = VideoLib.VideoConfigs(json);
+            return resultBack;
+        }
+
+        /// <summary>
+        /// 根据设备ID获取视频通道配置
+        /// </summary>      
+        [HttpPost]
+        [SQLCheckFilter]
+        public object video_infor(JObject obj)
+        {
+            DataResult result = new DataResult();
+
+            dynamic test = obj;
+            string eqpNo = test.equip_no;
+
+            if (string.IsNullOrEmpty(eqpNo))
+            {
+                return ApiCode.Code1003(result);
+            }
+
+            string json = Request.Headers.Authorization.Scheme;
+            result = VideoLib.VideoInfor(eqpNo.ToString(), json);
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,445 @@
+using AlarmCenter.DataCenter;
+using AlarmCenterWcfServiceLibrary;
+using System.Collections.Generic;
+using System;
+using System.Data;
+using NorreLia.Net.Models;
+using System.Linq;
+
+namespace NorreLia.Net.LibClass
+{
+    public class EventLib:Libs
+    {
+        private static Object _obj = new Object();//锁
+
+        /// <summary>
+        /// 获取报警数据库触发快照解释表
+        /// </summary>
+        /// <returns></returns>
+        public static DataResult GetAlarmConfig()
+        {
+            DataResult Result = new DataResult();
+            try
+            {
+                string sql = "select * from GWSnapshotConfig";
+                Result.data = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql);
+                return Result;
+
+            }
+            catch (Exception ex)
+            {
+                Libs.ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(Result, ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 获取报警事件
+        /// </summary>
+        /// <param name="event_Level_list"></param>
+        /// <param name="auth"></param>
+        /// <returns></returns>
+        public static DataResult GetRealTimeEvent(string event_Level_list,string auth)
+        {
+            DataResult Result = PermissionLib.UserPermission(auth);
+
+            try
+            {
+                if (Result.code == 200)
+                {
+                    string[] event_Level = event_Level_list.Split(',');//选择事件等级
+
+                    string user = (string)Result.data;
+
+                    string[][] item = meth.EquipListSp(user);
+                    string[] list_equip = item[0];
+                    string[] list_spEquip = item[1];
+
+                    List<myRealTimeEventItem> evs = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                    if (evs.Count == 0)
+                    {
+                        evs = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                    }
+                    List<myRealTimeEventItem> remList = new List<myRealTimeEventItem>();
+
+                    foreach (myRealTimeEventItem item2 in evs)
+                    {
+                        //除特定设备
+                        bool bl_1 = true;
+                        if(list_equip!=null)
+                        {
+                            foreach (string str in list_equip)
+                            {
+                                if (str == item2.Equipno.ToString())
+                                {
+                                    bl_1 = false;
+                                }
+                            }
+                        }
+
+                        //除特定项
+                        bool bl_2 = true;
+                        if (list_spEquip != null)
+                        {
+                            for (int i = 0; i < list_spEquip.Length; i++)
+                            {
+                                string[] sp_item = list_spEquip[i].Split('.');
+                                if (sp_item[0] == item2.Equipno.ToString() && sp_item[1] == item2.Ycyxno.ToString())
+                                {
+                                    bl_2 = false;
+                                }
+                            }
+                        }
+
+                        if (user == "true")
+                        {
+                            bl_1 = bl_2 = false;
+                        }
+
+                        if (bl_1 && bl_2)
+                        {
+                            continue;
+                        }
+
+                        for (int i = 0; i < event_Level.Length; i++)
+                        {
+                            if (item2.Level == int.Parse(event_Level[i]))
+                            {
+                                remList.Add(item2);
+                                break;
+                            }
+                        }
+                    }
+                    Result.data = remList;
+                }
+                return Result;
+            }
+            catch (Exception ex)
+            {
+                Libs.ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(Result, ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 获取报警事件数量
+        /// </summary>
+        /// <param name="event_Level_list"></param>
+        /// <param name="auth"></param>
+        /// <returns></returns>
+        public static DataResult GetRealTimeEventCount(string event_Level_list, string auth)
+        {
+            DataResult Result = PermissionLib.UserPermission(auth);
+
+            try
+            {
+                if (Result.code == 200)
+                {
+                    string[] event_Level = event_Level_list.Split('/');//选择事件等级
+
+                    string user = (string)Result.data;
+                    string[][] item = meth.EquipListSp(user);
+                    string[] list_equip = item[0];
+                    string[] list_spEquip = item[1];
+
+                    //设备等级，需要搜索的等级组
+                    string[][] level_all = new string[event_Level.Length][];
+                    for (int i = 0; i < event_Level.Length; i++)
+                    {
+                        string[] levels = event_Level[i].Split(',');
+                        level_all[i] = levels;
+                    }
+
+                    List<myRealTimeEventItem> evs = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                    if (evs.Count == 0)
+                    {
+                        evs = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                    }
+
+                    int count1 = 0;
+                    int count2 = 0;
+                    int count3 = 0;
+                    int count4 = 0;
+                    int count5 = 0;
+                    foreach (myRealTimeEventItem item2 in evs)
+                    {
+                        //除特定设备
+                        bool bl_1 = true;
+                        if (list_equip != null)
+                        {
+                            foreach (string str in list_equip)
+                            {
+                                if (str == item2.Equipno.ToString())
+                                {
+                                    bl_1 = false;
+                                }
+                            }
+                        }
+
+                        //除特定项
+                        bool bl_2 = true;
+                        if (list_spEquip != null)
+                        {
+                            for (int i = 0; i < list_spEquip.Length; i++)
+                            {
+                                string[] sp_item = list_spEquip[i].Split('.');
+                                if (sp_item[0] == item2.Equipno.ToString() && sp_item[1] == item2.Ycyxno.ToString())
+                                {
+                                    bl_2 = false;
+                                }
+                            }
+                        }
+
+                        if (user == "true")
+                        {
+                            bl_1 = bl_2 = false;
+                        }
+
+                        if (bl_1 && bl_2)
+                        {
+                            continue;
+                        }
+
+                        for (int i = 0; i < level_all[0].Length; i++)
+                        {
+                            if (level_all[0][i] == item2.Level.ToString())
+                            {
+                                count1++;
+                                break;
+                            }
+                        }
+                        for (int i = 0; i < level_all[1].Length; i++)
+                        {
+                            if (level_all[1][i] == item2.Level.ToString())
+                            {
+                                count2++;
+                                break;
+                            }
+                        }
+                        for (int i = 0; i < level_all[2].Length; i++)
+                        {
+                            if (level_all[2][i] == item2.Level.ToString())
+                            {
+                                count3++;
+                                break;
+                            }
+                        }
+                        for (int i = 0; i < level_all[3].Length; i++)
+                        {
+                            if (level_all[3][i] == item2.Level.ToString())
+                            {
+                                count4++;
+                                break;
+                            }
+                        }
+                        for (int i = 0; i < level_all[4].Length; i++)
+                        {
+                            if (level_all[4][i] == item2.Level.ToString())
+                            {
+                                count5++;
+                                break;
+                            }
+                        }
+                    }
+                    Result.data = count1 + "," + count2 + "," + count3 + "," + count4 + "," + count5;
+                }
+                return Result;
+            }
+            catch (Exception ex)
+            {
+                Libs.ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(Result, ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// 事件确认
+        /// </summary>
+        /// <param name="procMsg"></param>
+        /// <param name="isMsg"></param>
+        /// <param name="telStr"></param>
+        /// <param name="procName"></param>
+        /// <param name="procTime"></param>
+        /// <param name="userName"></param>
+        /// <returns></returns>
+        public static DataResult EventConfirm(string procMsg, string isMsg, string telStr, string procName, string procTime, string userName)
+        {
+            DataResult Result = new DataResult();
+
+            try
+            {
+                List<myRealTimeEventItem> myrreList = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                AlarmCenter.DataCenter.myRealTimeEventItem rreItem = new AlarmCenter.DataCenter.myRealTimeEventItem();
+                foreach (AlarmCenter.DataCenter.myRealTimeEventItem item in myrreList)
+                {
+                    if (item.EventMsg.Equals(procName) && item.Time.ToString("yyyy-MM-dd HH:mm:ss.ffffff").Equals(procTime))
+                    {
+                        rreItem = item;
+                    }
+                }
+
+
+                rreItem.bConfirmed = true;
+                rreItem.Proc_advice_Msg = procMsg;
+                rreItem.Dt_Confirmed = DateTime.Now;
+                rreItem.User_Confirmed = userName;
+
+                WcfRealTimeEventItem rreitem = new WcfRealTimeEventItem();
+                rreitem.bConfirmed = rreItem.bConfirmed;
+                rreitem.Dt_Confirmed = rreItem.Dt_Confirmed;
+                rreitem.Equipno = rreItem.Equipno;
+                rreitem.EventMsg = procName;
+                rreitem.Level = rreItem.Level;
+                rreitem.Proc_advice_Msg = rreItem.Proc_advice_Msg;
+                rreitem.Time = rreItem.Time;
+                rreitem.Type = rreItem.Type;
+                rreitem.User_Confirmed = rreItem.User_Confirmed;
+                rreitem.Wavefile = rreItem.Wavefile;
+                rreitem.Ycyxno = rreItem.Ycyxno;
+                rreitem.Related_pic = rreItem.Related_pic;
+                rreitem.m_related_video = rreItem.related_video;
+                rreitem.m_PlanNo = rreItem.PlanNo;
+
+                AlarmCenter.DataCenter.DataCenter.proxy.ConfirmedRealTimeEventItem(rreitem);
+
+                string[] tel_Item = telStr.Split(',');
+
+                if (isMsg == "true")
+                {
+                    //发短信
+                    foreach (string tel in tel_Item)
+                    {
+                        string sms_text = string.Format("事件：{0} 处理意见：{1} 发送人：{2}", rreItem.EventMsg, procMsg, rreItem.User_Confirmed);
+                        AlarmCenter.DataCenter.DataCenter.proxy.SendSMS(tel, sms_text);
+                    }
+                }
+
+                Result.data = true;
+                return Result;
+            }
+            catch (Exception ex)
+            {
+                Libs.ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(Result, ex.ToString());
+            }
+        }
+
+
+        /// <summary>
+        /// 查询历史数据
+        /// </summary>
+        /// <param name="tableName"></param>
+        /// <param name="times"></param>
+        /// <param name="equip_no_list"></param>
+        /// <param name="auth"></param>
+        /// <returns></returns>
+        public static DataResult EventQueryHistory(string tableName, string times,string equip_no_list, string auth)
+        {
+            lock(_obj)
+            {
+                DataResult Result = PermissionLib.UserPermission(auth);
+
+                try
+                {
+                    if (Result.code == 200)
+                    {
+                        string user = (string)Result.data;
+                        string where = "";
+
+                        //带时间区间查询
+                        string timeConnect = meth.SQLTimeConnect(times);
+
+
+                        if (tableName == "YcYxEvt")
+                        {
+                            if (user != "true")
+                            {
+                                if (user != "")
+                                {
+                                    equip_no_list = meth.EquipListUser(user, equip_no_list);
+                                }
+                                else
+                                {
+                                    equip_no_list = "";
+                                }
+                            }
+
+                            string equip_no = meth.SQLEquipConnect(equip_no_list, tableName);
+
+                            if (equip_no != "")
+                            {
+                                where = "select equip_nm,event,time from Equip,YcYxEvt where (Equip.equip_no = YcYxEvt.equip_no " + equip_no + " and " + timeConnect + " order by time desc";
+                            }
+                        }
+                        else if (tableName == "SetEvt")
+                        {
+                            if (user != "true")
+                            {
+                                if (user != "")
+                                {
+                                    equip_no_list = meth.EquipListUser(user, equip_no_list);
+                                }
+                                else
+                                {
+                                    equip_no_list = "";
+                                }
+                            }
+                            string equip_no = meth.SQLEquipConnect(equip_no_list, tableName);
+                            if (equip_no != "")
+                            {
+                                where = "select equip_nm,event,operator,time from Equip,SetEvt where (Equip.equip_no = SetEvt.equip_no " + equip_no + " and " + timeConnect + " order by time desc";
+                            }
+                        }
+                        else if (tableName == "SysEvt")
+                        {
+                            if (user == "true")
+                            {
+                                where = "select event,time from SysEvt where " + timeConnect + " order by time desc";
+                            }
+                        }
+                        else
+                        {
+                            Libs.ErrorLog("表名错误：" + tableName, "");
+                            return ApiCode.Code1004(Result, "表名错误");
+                        }
+
+
+                        DataTable dt_1 = new DataTable();
+
+                        if (where != "")
+                        {
+                            dt_1 = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(where);
+
+                            // 排序
+                            DataView view = dt_1.DefaultView;
+                            view.Sort = "time";
+                            dt_1 = view.ToTable();
+
+                            Result.data = dt_1;
+                        }
+                        else
+                        {
+                            if (user != "true")
+                            {
+                                Result = ApiCode.Code1005(Result);
+                            }
+                            else
+                            {
+                                Result.data = dt_1;
+                            }
+                        }
+
+                    }
+                    return Result;
+                }
+                catch (Exception ex)
+                {
+                    Libs.ErrorLog(ex.ToString(),"");
+                    return ApiCode.Code1004(Result, ex.ToString());
+                }
+            }
+
+
+        }
+    }
+}

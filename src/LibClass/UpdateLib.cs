@@ -1,0 +1,102 @@
+using AlarmCenter.DataCenter;
+using NorreLia.Net.Models;
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
+
+namespace NorreLia.Net.LibClass
+{
+    public class UpdateLib : Libs
+    {
+        public static DataResult CheckUpdate()
+        {
+            DataResult dataResult = new DataResult();
+            try
+            {
+                Version currVersion = null;
+                Version newVersion = new Version(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
+                string uploadAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
+                if(uploadAddr==""||uploadAddr==null)
+                {
+                    uploadAddr = "http://update.example:8095/api/Server/version/";
+                }
+                else
+                {
+                    uploadAddr = uploadAddr + "api/Server/version";
+                }
+                HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(uploadAddr);
+                httpRequest.Method = "GET";
+                HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
+                Stream responseStream = httpResponse.GetResponseStream();
+                using (StreamReader reader = new StreamReader(responseStream, Encoding.UTF8))
+                {
+                    string result = reader.ReadToEnd();
+                    JavaScriptSerializer json = new JavaScriptSerializer();
+                    //直接转Dictionary对象
+                    Dictionary<string,object> rootResultModel = (Dictionary<string, object>)json.DeserializeObject(result);
+                    if ((int)rootResultModel["HttpStatus"] == 200)
+                    {
+                        Dictionary<string, object> rootHttpData = rootResultModel["HttpData"] as Dictionary<string, object>;
+                        if((int)rootHttpData["code"]==200)
+                        {
+                            currVersion = new Version(rootHttpData["data"].ToString());
+                            if (currVersion > newVersion)
+                            {
+                                dataResult.data = "1";
+                            }
+                            else
+                            {
+                                dataResult.data = "0";
+                            }
+                        }
+                    }
+                }
+                
+                return dataResult;
+            }
+            catch (Exception ex)
+            {
+                ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(dataResult, ex.ToString());
+            }
+        }
+
+        public static DataResult OnlineUpdate(string version)
+        {
+            DataResult dataResult = new DataResult();
+            try
+            {
+                string uploadAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
+                if (uploadAddr == "" || uploadAddr == null)
+                {
+                    uploadAddr = "http://update.example:8095/down/" + version + "/";
+                }
+                else
+                {
+                    uploadAddr = uploadAddr + "down/"+version+"/";
+                }
+                DirectoryInfo updDI = new DirectoryInfo(uploadAddr);
+                List<Object> delFileList = new List<object>();
+                foreach (FileInfo fi in updDI.GetFiles())
+                {
+                    string tmpfName = fi.Name.ToLower();
+                    if (tmpfName.EndsWith(".dll"))
+                    {
+                        delFileList.Add(fi);
+                    }
+                }
+                WebClient wc = new WebClient();
+                return dataResult;
+            }
+            catch (Exception ex)
+            {
+                ErrorLog(ex.ToString(), "");
+                return ApiCode.Code1004(dataResult, ex.ToString());
+            }
+        }
+    }
+}
