@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.RegularExpressions;//正则匹配
 using System.Web;
 using System.Web.Http;
-using Swagger.Net.Annotations;
 
 using Newtonsoft.Json.Linq;
 
@@ -74,7 +73,7 @@ namespace NorreLia.Net.Controllers
             string logs = jdyObj.msg;
             string shortlogs = jdyObj.shortmsg;
             string tels = jdyObj.tel;
-            string telUser = string.Join("','", jdyObj.telUser);
+            string telUser = string.Join("','", jdyObj.telUser ?? new string[0]);
             string evtname = jdyObj.evtname;
             string time = jdyObj.time;
             string userName = jdyObj.userName;

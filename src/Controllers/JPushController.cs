@@ -1,13 +1,9 @@
-using cn.jpush.api.push;
-using cn.jpush.api.util;
 using NorreLia.Net.LibClass;
 using NorreLia.Net.Models;
 using System.Web;
 using System.Web.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using cn.jpush.api.common.resp;
-using cn.jpush.api.device;
 
 namespace NorreLia.Net.Controllers
 {

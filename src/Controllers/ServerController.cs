@@ -12,6 +12,26 @@ namespace NorreLia.Net.Controllers
     public class ServerController : ApiAuthController
     {
         /// <summary>
+        /// 获取验证码图片（SVG），验证码存入 Session["VerificationCode"]
+        /// </summary>
+        /// <returns></returns>
+        [HttpGet, AllowAnonymous]
+        public object verification_code()
+        {
+            DataResult dr = new DataResult();
+            const string chars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+            System.Random random = new System.Random();
+            string code = "";
+            for (int i = 0; i < 4; i++)
+            {
+                code += chars[random.Next(chars.Length)];
+            }
+            HttpContext.Current.Session["VerificationCode"] = code;
+            dr.data = "<svg xmlns=\"http://www.w3.org/2000/svg\" width=\"80\" height=\"30\"><text x=\"8\" y=\"23\" font-size=\"22\" font-family=\"monospace\">" + code + "</text></svg>";
+            return dr;
+        }
+
+        /// <summary>
         /// 获取密钥匙串
         /// </summary>
         /// <param name="username">登录账户</param>

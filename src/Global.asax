@@ -1,0 +1,1 @@
+<%@ Application Inherits="NorreLia.Net.WebApiApplication" Language="C#" %>
