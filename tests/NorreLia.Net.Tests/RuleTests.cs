@@ -56,7 +56,7 @@ namespace NorreLia.Net.Tests
         public void MissingFields_Give1003()
         {
             Assert.Equal(1003, (int)Api.Post("Server/getkey", new { username = "tom", userpwd = "" })["code"]);
-            object noTime = new { msg = "", shortmsg = "", tel = "", telUser = new string[0], evtname = "Overheat", userName = "admin" };
+            object noTime = new { msg = "", shortmsg = "", tel = "", evtname = "Overheat", userName = "admin" };
             Assert.Equal(1003, (int)Api.Post("Event/confirm_evt", noTime, "admin")["code"]);
             string token = Api.Token("tom");
             Api.Enter(() => new HttpContext(new HttpRequest("", "http://localhost/api/Assets/add_record", "record=x"), new HttpResponse(new StringWriter())));
