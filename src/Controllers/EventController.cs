@@ -107,7 +107,7 @@ namespace NorreLia.Net.Controllers
                 }
             }
 
-            if (string.IsNullOrEmpty(evtname) || string.IsNullOrEmpty(time))
+            if (string.IsNullOrEmpty(evtname) || string.IsNullOrEmpty(time) || logs == null || shortlogs == null || userName == null)
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             resultApi = NorreLia.Net.LibClass.EventLib.EventConfirm(logs.ToString(), shortlogs.ToString(), tels.ToString(), evtname.ToString(), time.ToString(), userName.ToString());

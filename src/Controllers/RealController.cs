@@ -175,7 +175,7 @@ namespace NorreLia.Net.Controllers
             String equip_no = json.equip_no;
             String set_no = json.set_no;
             String value = json.value;
-            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(set_no))
+            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(set_no) || value == null)
             {
                 return ApiCode.Code1003(dataResult);
             }
@@ -199,7 +199,7 @@ namespace NorreLia.Net.Controllers
             String mino_instr = json.mino_instr;
             String value = json.value;
             String type = json.type;
-            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(main_instr) || String.IsNullOrEmpty(mino_instr) || String.IsNullOrEmpty(type))
+            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(main_instr) || String.IsNullOrEmpty(mino_instr) || String.IsNullOrEmpty(type) || value == null)
             {
                 return ApiCode.Code1003(dataResult);
             }
@@ -223,7 +223,7 @@ namespace NorreLia.Net.Controllers
             String main_instr = json.main_instr;
             String mino_instr = json.mino_instr;
             String value = json.value;
-            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(main_instr) || String.IsNullOrEmpty(mino_instr))
+            if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(main_instr) || String.IsNullOrEmpty(mino_instr) || value == null)
             {
                 return ApiCode.Code1003(dataResult);
             }

@@ -48,7 +48,8 @@ namespace NorreLia.Net.Controllers
             string userpwd = data.userpwd;
             string verificationCode = data.verificationCode;
 
-            string vcode = HttpContext.Current.Session["VerificationCode"].ToString();
+            string vcode = (HttpContext.Current.Session["VerificationCode"] ?? "").ToString();
+            HttpContext.Current.Session.Remove("VerificationCode");
             vcode = vcode.Replace(" ", "");
             Libs.meth.ErrorLog(vcode, "");
 
@@ -196,7 +197,7 @@ namespace NorreLia.Net.Controllers
         {
             dynamic temp = obj;
             string formPath = temp.fromPath;
-            DataResult dr = ServerLib.VersionAutoUpdate(formPath.ToString());
+            DataResult dr = ServerLib.VersionAutoUpdate(formPath);
             return dr;
         }
     }

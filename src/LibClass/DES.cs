@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -10,7 +11,7 @@ namespace NorreLia.Net.LibClass
     {
 
         private static byte[] Keys = { 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08 };
-        private static string keysTwo = "changeme"; //8位
+        private static string keysTwo = ConfigurationManager.AppSettings["DES_Key"]; //8位
         /// <summary>
         /// DES加密字符串
         /// </summary>

@@ -57,13 +57,13 @@ namespace NorreLia.Net.LibClass
                         {
                             foreach (string current in dictionary.Keys)
                             {
-                                dataTable.Columns.Add(current, dictionary[current].GetType());
+                                dataTable.Columns.Add(current, dictionary[current] == null ? typeof(object) : dictionary[current].GetType());
                             }
                         }
                         DataRow dataRow = dataTable.NewRow();
                         foreach (string current in dictionary.Keys)
                         {
-                            dataRow[current] = dictionary[current];
+                            dataRow[current] = dictionary[current] ?? DBNull.Value;
                         }
                         dataTable.Rows.Add(dataRow);
                     }
@@ -71,6 +71,7 @@ namespace NorreLia.Net.LibClass
             }
             catch
             {
+                throw;
             }
             result = dataTable;
             return result;

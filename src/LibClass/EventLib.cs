@@ -269,13 +269,17 @@ namespace NorreLia.Net.LibClass
             try
             {
                 List<myRealTimeEventItem> myrreList = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
-                AlarmCenter.DataCenter.myRealTimeEventItem rreItem = new AlarmCenter.DataCenter.myRealTimeEventItem();
+                AlarmCenter.DataCenter.myRealTimeEventItem rreItem = null;
                 foreach (AlarmCenter.DataCenter.myRealTimeEventItem item in myrreList)
                 {
                     if (item.EventMsg.Equals(procName) && item.Time.ToString("yyyy-MM-dd HH:mm:ss.ffffff").Equals(procTime))
                     {
                         rreItem = item;
                     }
+                }
+                if (rreItem == null)
+                {
+                    return ApiCode.Code1004(Result, "事件不存在");
                 }
 
 

@@ -72,7 +72,7 @@ namespace NorreLia.Net.LibClass
                         {
                             list += item2 + ",";
                         }
-                        list = list.Substring(0, list.Length - 1);
+                        list = list.TrimEnd(',');
                         list += ";";
 
                         //可浏览设备特定项
@@ -81,7 +81,7 @@ namespace NorreLia.Net.LibClass
                         {
                             list += item2 + ",";
                         }
-                        list = list.Substring(0, list.Length - 1);
+                        list = list.TrimEnd(',');
                         rData.data = list;
                     }
                     return rData;
@@ -130,7 +130,7 @@ namespace NorreLia.Net.LibClass
                         {
                             list += item2 + ",";
                         }
-                        list = list.Substring(0, list.Length - 1);
+                        list = list.TrimEnd(',');
                         list += ";";
                         //可控制设置项
                         List<string> li2 = p_user.Role_List[0].Control_SetItem_List;
@@ -138,7 +138,7 @@ namespace NorreLia.Net.LibClass
                         {
                             list += item2 + ",";
                         }
-                        list = list.Substring(0, list.Length - 1);
+                        list = list.TrimEnd(',');
                         rData.data = list;
                     }
                 }

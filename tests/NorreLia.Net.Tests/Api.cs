@@ -19,7 +19,8 @@ namespace NorreLia.Net.Tests
     /// <summary>
     /// The program's Web API pipeline in memory over a fresh host database holding three pieces of
     /// equipment, the administrator "admin" and the user "tom" (password: name + "123"), who may browse
-    /// equipment 1 and 2 and point 3.1, control equipment 1 and set item 1.1, and use add-in module 1.
+    /// equipment 1 and 2 and point 3.1, control equipment 1 and set item 1.1, and use add-in module 1, and "ann",
+    /// who may browse point 3.1 alone.
     /// </summary>
     public static class Api
     {
@@ -45,7 +46,7 @@ namespace NorreLia.Net.Tests
                 + "insert into ycyx_history values(1,'C',1,'2024-05-01 10:00:00',20),(1,'C',1,'2024-05-01 11:00:00',21.5),"
                 + "(1,'C',1,'2024-05-01 13:00:00',23),(1,'X',1,'2024-05-01 11:00:00',1);"
                 + "insert into Administrator values('admin','admin123',1,'13800000001','','','','','',''),"
-                + "('tom','tom123',0,'13800000002','1,2','3.1','1','1.1','1','')");
+                + "('tom','tom123',0,'13800000002','1,2','3.1','1','1.1','1',''),('ann','ann123',0,'13800000003','','3.1','','','','')");
             HttpConfiguration config = new HttpConfiguration();
             WebApiConfig.Register(config);
             client = new HttpClient(new HttpServer(config));

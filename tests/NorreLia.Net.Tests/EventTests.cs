@@ -30,6 +30,7 @@ namespace NorreLia.Net.Tests
             Alarms();
             Assert.Equal(new[] { "A", "B", "C" }, Api.Column(Api.Post("Event/real_evt", new { levels = "1,2" }, "tom"), "EventMsg"));
             Assert.Equal(new[] { "A", "B", "C", "D" }, Api.Column(Api.Post("Event/real_evt", new { levels = "1,2" }, "admin"), "EventMsg"));
+            Assert.Equal(new[] { "C" }, Api.Column(Api.Post("Event/real_evt", new { levels = "1,2" }, "ann"), "EventMsg"));
         }
 
         [Fact]
@@ -46,10 +47,13 @@ namespace NorreLia.Net.Tests
             JToken answer = Api.Post("Event/confirm_evt", new { msg = "fan on", shortmsg = "true", tel = "", telUser = new[] { "tom" },
                 evtname = "Overheat", time = "2024-05-01 10:00:00.000000", userName = "admin" }, "admin");
             Assert.True((bool)answer["data"]);
+            Assert.Equal(1004, (int)Api.Post("Event/confirm_evt", new { msg = "", shortmsg = "true", tel = "13800000009",
+                evtname = "No such alarm", time = "2024-05-01 10:00:00.000000", userName = "admin" }, "admin")["code"]);
             Assert.DoesNotContain("Overheat", Api.Column(Api.Post("Event/real_evt", new { levels = "1" }, "admin"), "EventMsg"));
             string sms = File.ReadAllText(Path.Combine(Api.Root, "SMS.txt"));
             Assert.Contains("13800000002", sms);
             Assert.Contains("Overheat", sms);
+            Assert.DoesNotContain("13800000009", sms);
         }
 
         [Fact]

@@ -100,13 +100,18 @@ namespace NorreLia.Net.Tests
         public void Job16_UpdatesChangeTheConfiguration()
         {
             Assert.Equal(1, (int)Update("update_equip", new { equip_no = "3", name = "equip_detail", value = "gate" }, "admin")["data"]);
-            Assert.Equal(1, (int)Update("update_ycp", new { equip_no = "3", yc_no = "1", name = "unit", value = "rad" }, "admin")["data"]);
+            Assert.Equal(2, (int)Update("update_ycp", new object[] { new { equip_no = "3", yc_no = "1", name = "unit", value = (string)null },
+                new { equip_no = "3", yc_no = "1", name = "unit", value = "rad" } }, "admin")["data"]);
             Assert.Equal(1, (int)Update("update_yxp", new { equip_no = "3", yx_no = "1", name = "evt_01", value = "opened" }, "admin")["data"]);
             Assert.Equal(1, (int)Update("update_setparm", new { equip_no = "3", set_no = "1", name = "value", value = "9" }, "admin")["data"]);
             Assert.Equal("gate", Api.Value("select equip_detail from Equip where equip_no=3"));
             Assert.Equal("rad", Api.Value("select unit from ycp where equip_no=3"));
             Assert.Equal("opened", Api.Value("select evt_01 from yxp where equip_no=3"));
             Assert.Equal("9", Api.Value("select value from SetParm where equip_no=3"));
+            // A row that does not fit the table fails the whole update.
+            Assert.Equal(1004, (int)Update("update_ycp", new object[] { new { equip_no = "3", yc_no = "1", name = "unit", value = "K" },
+                new { equip_no = "3", yc_no = "1", name = "unit", value = "X", note = "" } }, "admin")["code"]);
+            Assert.Equal("rad", Api.Value("select unit from ycp where equip_no=3"));
         }
 
         private static JToken Update(string action, object rows, string user)
@@ -128,6 +133,7 @@ namespace NorreLia.Net.Tests
             int before = Api.Rows("select * from SetEvt where operator='tom'").Count;
             Assert.Equal(1005, (int)Api.Post("Real/setup", new { equip_no = "2", main_instr = "on", mino_instr = "m", value = "1" }, "tom")["code"]);
             Assert.Equal(1005, (int)Api.Post("Real/setup_a", new { equip_no = "2", set_no = "1" }, "tom")["code"]);
+            Assert.Equal(1005, (int)Api.Post("Real/setup_a", new { equip_no = "1", set_no = "1" }, "ann")["code"]);
             Assert.Equal(before, Api.Rows("select * from SetEvt where operator='tom'").Count);
         }
 

@@ -31,13 +31,18 @@ namespace NorreLia.Net.Tests
                 new HttpResponse(new StringWriter())));
             SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+            object wrong = new { username = "tom", userpwd = "tom123", verificationCode = "0000" };
+            // Before a code is asked for, a wrong code, and a code used once already are all refused.
+            int none = (int)Api.Post("Server/getkey_pc", wrong)["code"];
+            Api.Get("Server/verification_code");
+            int mistyped = (int)Api.Post("Server/getkey_pc", wrong)["code"];
             string svg = (string)Api.Get("Server/verification_code")["data"];
             string code = (string)context.Session["VerificationCode"];
-            Assert.Contains(">" + code + "</text>", svg);
-
-            Assert.Equal(1015, (int)Api.Post("Server/getkey_pc", new { username = "tom", userpwd = "tom123", verificationCode = "0000" })["code"]);
             JToken answer = Api.Post("Server/getkey_pc", new { username = "tom", userpwd = "tom123", verificationCode = code.ToLower() });
+            int again = (int)Api.Post("Server/getkey_pc", new { username = "tom", userpwd = "tom123", verificationCode = code })["code"];
             HttpContext.Current = null;
+            Assert.Contains(">" + code + "</text>", svg);
+            Assert.Equal(new[] { 1015, 1015, 1015 }, new[] { none, mistyped, again });
             Assert.Equal(200, (int)answer["code"]);
             string token = answer["data"]["appkey"] + "-" + answer["data"]["infokey"];
             Assert.Equal("tom", (string)Api.Call(HttpMethod.Post, "Permis/get_user_item", null, token)["data"]["UserName"]);
@@ -49,9 +54,9 @@ namespace NorreLia.Net.Tests
             Assert.Equal(HttpStatusCode.Forbidden, Api.Send(HttpMethod.Post, "Real/equip_state", null, null).StatusCode);
             Assert.Equal(1007, (int)Api.Call(HttpMethod.Post, "Real/equip_state", null, "onepart")["code"]);
             string infokey = Api.Token("tom").Split('-')[1];
-            string forged = HttpUtility.UrlEncode(DES.EncryptDES("abcdefghnot a date", "changeme"));
+            string forged = HttpUtility.UrlEncode(DES.EncryptDES("abcdefghnot a date", ConfigurationManager.AppSettings["DES_Key"]));
             Assert.Equal(1008, (int)Api.Call(HttpMethod.Post, "Real/equip_state", null, forged + "-" + infokey)["code"]);
-            string expired = HttpUtility.UrlEncode(DES.EncryptDES("abcdefgh" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd hh:mm:ss"), "changeme"));
+            string expired = HttpUtility.UrlEncode(DES.EncryptDES("abcdefgh" + DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd hh:mm:ss"), ConfigurationManager.AppSettings["DES_Key"]));
             Assert.Equal(1001, (int)Api.Call(HttpMethod.Post, "Real/equip_state", null, expired + "-" + infokey)["code"]);
             Assert.Equal(200, (int)Api.Call(HttpMethod.Post, "Real/equip_state", null, Api.Token("tom"))["code"]);
         }
