@@ -55,7 +55,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job29_AddRecordStoresTheRecordAndItsFiles()
+        public void AddRecordStoresTheRecordAndItsFiles()
         {
             string token = Api.Token("tom");
             Api.Enter(() => new HttpContext(new Multipart()));
@@ -67,7 +67,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job30_RemoveRecordDeletesTheRecords()
+        public void RemoveRecordDeletesTheRecords()
         {
             Api.Sql("insert into WeihuRecord(zcid,record) values('7','old')");
             Assert.True((bool)Api.Post("Assets/remove_record", new { zcid = "7" }, "tom")["data"]);
@@ -75,28 +75,28 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job31_SetupZcimgStoresTheImage()
+        public void SetupZcimgStoresTheImage()
         {
             Assert.True((bool)Api.Post("Assets/setup_zcimg", new { zcid = "z1", bs = "AQID" }, "tom")["data"]);
             Assert.Equal(new byte[] { 1, 2, 3 }, Api.Value("select data from ZCImage where zcid='z1'"));
         }
 
         [Fact]
-        public void Job32_GetZcimgGivesTheStoredImageAsBase64()
+        public void GetZcimgGivesTheStoredImageAsBase64()
         {
             Api.Sql("insert or replace into ZCImage values('z2', X'0A0B')");
             Assert.Equal("Cgs=", (string)Api.Post("Assets/get_zcimg", new { zcid = "z2" }, "tom")["data"]);
         }
 
         [Fact]
-        public void Job38_VoiceStringRunsTheSetItemItNames()
+        public void VoiceStringRunsTheSetItemItNames()
         {
             Assert.Equal(201, (int)Api.Post("Voice/voice_string", new { data_string = "please Stop fan now" })["code"]);
             Assert.Equal("Stop fan", Api.Value("select event from SetEvt where operator='voice' and equip_no=2 order by rowid desc"));
         }
 
         [Fact]
-        public void Job39_VoiceByteRunsTheSetItemItNames()
+        public void VoiceByteRunsTheSetItemItNames()
         {
             Assert.Equal(201, (int)Api.Post("Voice/voice_byte", new { data_byte = Convert.ToBase64String(Encoding.UTF8.GetBytes("Open door")) })["code"]);
             Assert.Equal("Open door", Api.Value("select event from SetEvt where operator='voice' and equip_no=3 order by rowid desc"));

@@ -18,14 +18,14 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job18_AlarmConfigGivesTheSnapshotConfiguration()
+        public void AlarmConfigGivesTheSnapshotConfiguration()
         {
             Api.Sql("insert into GWSnapshotConfig values(7,'Fire',1,9)");
             Assert.Contains("Fire", Api.Column(Api.Post("Event/alarm_config", null, "tom"), "SnapshotName"));
         }
 
         [Fact]
-        public void Job19_RealEvtGivesUnconfirmedAlarmsOfTheLevelsTheUserMaySee()
+        public void RealEvtGivesUnconfirmedAlarmsOfTheLevelsTheUserMaySee()
         {
             Alarms();
             Assert.Equal(new[] { "A", "B", "C" }, Api.Column(Api.Post("Event/real_evt", new { levels = "1,2" }, "tom"), "EventMsg"));
@@ -34,14 +34,14 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job20_RealEvtCountCountsPerLevelGroup()
+        public void RealEvtCountCountsPerLevelGroup()
         {
             Alarms();
             Assert.Equal("3,1,0,1,0", (string)Api.Post("Event/real_evt_count", new { levels = "1,2/3/4/5/6" }, "tom")["data"]);
         }
 
         [Fact]
-        public void Job21_ConfirmEvtTakesTheAlarmOffTheLiveListAndTextsThePhones()
+        public void ConfirmEvtTakesTheAlarmOffTheLiveListAndTextsThePhones()
         {
             Api.Sql("insert into YcYxEvt(equip_no,ycyx_no,ycyx_type,event,time,level) values(1,1,'C','Overheat','2024-05-01 10:00:00',1)");
             JToken answer = Api.Post("Event/confirm_evt", new { msg = "fan on", shortmsg = "true", tel = "", telUser = new[] { "tom" },
@@ -57,7 +57,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job22_EventHistoryGivesTheRowsInTheTimeRange()
+        public void EventHistoryGivesTheRowsInTheTimeRange()
         {
             string times = Api.Now(-1) + "," + Api.Now(1);
             Api.Sql("insert into YcYxEvt(equip_no,ycyx_no,ycyx_type,event,time,level,confirmed) values(2,1,'C','Fan stalled','" + Api.Now(0) + "',1,1);"
@@ -71,14 +71,14 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job23_SeconClassGivesTheDrugTypesOfTheArea()
+        public void SeconClassGivesTheDrugTypesOfTheArea()
         {
             Api.Sql("insert into Area_drug values(1,'A1','Aspirin'),(2,'B2','Ibuprofen')");
             Assert.Equal(new[] { "Aspirin" }, Api.Column(Api.Post("Event/get_secon_class", new { areaId = "A1" }, "tom"), "drugName"));
         }
 
         [Fact]
-        public void Job24_SetDrugDataWritesOneRow()
+        public void SetDrugDataWritesOneRow()
         {
             JToken answer = Api.Post("Event/set_drug_data", new { name = "O'Brien mix", jwd = "30.1,120.2", areaCode = "A1", addStr = "Ward 3" }, "tom");
             Assert.Equal(1, (int)answer["data"]);

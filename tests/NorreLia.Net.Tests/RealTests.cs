@@ -8,7 +8,7 @@ namespace NorreLia.Net.Tests
     public class RealTests
     {
         [Fact]
-        public void Job07_EquipTreeIsCutToTheUsersEquipment()
+        public void EquipTreeIsCutToTheUsersEquipment()
         {
             JToken tree = Api.Post("Real/equip_tree", null, "tom")["data"];
             string[] equipment = ((JContainer)tree).Descendants().OfType<JProperty>().Where(p => p.Name == "EquipNo" && p.Value.Type == JTokenType.String)
@@ -19,14 +19,14 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job08_EquipStateGivesTheEquipmentTheUserMaySee()
+        public void EquipStateGivesTheEquipmentTheUserMaySee()
         {
             Assert.Equal(new[] { "1", "2" }, Api.Column(Api.Post("Real/equip_state", null, "tom"), "m_iEquipNo"));
             Assert.Equal(new[] { "Pump", "Fan", "Door" }, Api.Column(Api.Post("Real/equip_state", null, "admin"), "m_EquipNm"));
         }
 
         [Fact]
-        public void Job09_EquipItemStateGivesThatEquipment()
+        public void EquipItemStateGivesThatEquipment()
         {
             JToken answer = Api.Post("Real/equip_item_state", new { equip_no = "2" }, "tom");
             Assert.Equal(200, (int)answer["code"]);
@@ -34,20 +34,20 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job10_PointStatesGiveTheNewestValues()
+        public void PointStatesGiveTheNewestValues()
         {
             Assert.Equal(23, (double)Api.Post("Real/equip_ycp_state", new { equip_no = "1", ycp_no = "1" }, "tom")["data"]["m_YCValue"]);
             Assert.Equal(1, (double)Api.Post("Real/equip_yxp_state", new { equip_no = "1", yxp_no = "1" }, "tom")["data"]["m_YXState"]);
         }
 
         [Fact]
-        public void Job11_ExpreEvalComputesTheExpression()
+        public void ExpreEvalComputesTheExpression()
         {
             Assert.Equal(9, (int)Api.Post("Real/expre_eval", new { expression = "(1+2)*3" }, "admin")["data"]);
         }
 
         [Fact]
-        public void Job12_SetCommandsAreRecordedByTheHost()
+        public void SetCommandsAreRecordedByTheHost()
         {
             object[][] commands =
             {
@@ -67,7 +67,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job13_ConfigurationRowsAreThoseOfTheAllowedEquipment()
+        public void ConfigurationRowsAreThoseOfTheAllowedEquipment()
         {
             foreach (string action in new[] { "get_equip", "get_ycp", "get_yxp", "get_setparm" })
             {
@@ -76,7 +76,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job14_SingleConfigurationRowIsThatRow()
+        public void SingleConfigurationRowIsThatRow()
         {
             Assert.Equal("Temp", (string)Api.Post("Real/get_ycp_single", new { equip_no = "1", ycp_no = "1" }, "tom")["data"][0]["yc_nm"]);
             Assert.Equal("Run", (string)Api.Post("Real/get_yxp_single", new { equip_no = "1", yxp_no = "1" }, "tom")["data"][0]["yx_nm"]);
@@ -84,7 +84,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job15_ColumnListsNameTheTablesColumnsWithALabelEach()
+        public void ColumnListsNameTheTablesColumnsWithALabelEach()
         {
             string[][] tables = { new[] { "equip", "Equip" }, new[] { "ycp", "ycp" }, new[] { "yxp", "yxp" }, new[] { "setparm", "SetParm" } };
             foreach (string[] table in tables)
@@ -97,7 +97,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job16_UpdatesChangeTheConfiguration()
+        public void UpdatesChangeTheConfiguration()
         {
             Assert.Equal(1, (int)Update("update_equip", new { equip_no = "3", name = "equip_detail", value = "gate" }, "admin")["data"]);
             Assert.Equal(2, (int)Update("update_ycp", new object[] { new { equip_no = "3", yc_no = "1", name = "unit", value = (string)null },
@@ -120,7 +120,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job17_HistoryGivesThePointsInTheTimeRange()
+        public void HistoryGivesThePointsInTheTimeRange()
         {
             JToken answer = Api.Post("Real/get_ycp_history",
                 new { begin_time = "2024-05-01 10:30:00", end_time = "2024-05-01 12:00:00", equip_no = "1", ycp_no = "1" }, "tom");

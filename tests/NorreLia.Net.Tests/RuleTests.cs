@@ -11,9 +11,9 @@ namespace NorreLia.Net.Tests
     public class RuleTests
     {
         [Fact]
-        public void Job40_SqlFilterRefusesAStatementInAnArgument()
+        public void SqlFilterRefusesAStatementInAnArgument()
         {
-            // Ordinary input passes it: the key "update" (job 16) and quotes and commas (job 28).
+            // Ordinary input passes it: the key "update" (update_ycp) and quotes and commas (add_role_system).
             HttpResponseMessage answer = Api.Send(HttpMethod.Post, "Event/get_secon_class",
                 new { areaId = "x' union select UserPWD from Administrator --" }, Api.Token("tom"));
             Assert.Equal(HttpStatusCode.BadRequest, answer.StatusCode);

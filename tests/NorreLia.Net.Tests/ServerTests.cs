@@ -16,7 +16,7 @@ namespace NorreLia.Net.Tests
     public class ServerTests
     {
         [Fact]
-        public void Job01_GetkeyGivesKeysThatNameTheUser()
+        public void GetkeyGivesKeysThatNameTheUser()
         {
             JToken answer = Api.Post("Server/getkey", new { username = "admin", userpwd = "admin123" });
             Assert.Equal(200, (int)answer["code"]);
@@ -25,7 +25,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job02_GetkeyPcTakesTheCodeShownByVerificationCode()
+        public void GetkeyPcTakesTheCodeShownByVerificationCode()
         {
             HttpContext context = Api.Enter(() => new HttpContext(new HttpRequest("", "http://localhost/api/Server/getkey_pc", ""),
                 new HttpResponse(new StringWriter())));
@@ -49,7 +49,7 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job03_TokenCheckRefusesMissingShortForgedAndExpiredTokens()
+        public void TokenCheckRefusesMissingShortForgedAndExpiredTokens()
         {
             Assert.Equal(HttpStatusCode.Forbidden, Api.Send(HttpMethod.Post, "Real/equip_state", null, null).StatusCode);
             Assert.Equal(1007, (int)Api.Call(HttpMethod.Post, "Real/equip_state", null, "onepart")["code"]);
@@ -62,19 +62,19 @@ namespace NorreLia.Net.Tests
         }
 
         [Fact]
-        public void Job04_VersionIsTheProgramsAssemblyVersion()
+        public void VersionIsTheProgramsAssemblyVersion()
         {
             Assert.Equal(typeof(WebApiConfig).Assembly.GetName().Version.ToString(), (string)Api.Get("Server/version")["data"]);
         }
 
         [Fact]
-        public void Job05_AuthNameIsTheSetting()
+        public void AuthNameIsTheSetting()
         {
             Assert.Equal("NorreLia Test", (string)Api.Get("Server/auth_name", "tom")["data"]);
         }
 
         [Fact]
-        public void Job06_VersionAdaptComparesWithTheUpdateServer()
+        public void VersionAdaptComparesWithTheUpdateServer()
         {
             HttpListener listener = new HttpListener();
             listener.Prefixes.Add(ConfigurationManager.AppSettings["UpdateAddress"]);
