@@ -70,8 +70,8 @@ namespace NorreLia.Net.Controllers
             DataResult resultApi = new DataResult();
             dynamic jdyObj = obj;
 
-            string logs = jdyObj.msg;
-            string shortlogs = jdyObj.shortmsg;
+            string msg = jdyObj.msg;
+            string shortmsg = jdyObj.shortmsg;
             string tels = jdyObj.tel;
             string telUser = string.Join("','", jdyObj.telUser ?? new string[0]);
             string evtname = jdyObj.evtname;
@@ -107,10 +107,10 @@ namespace NorreLia.Net.Controllers
                 }
             }
 
-            if (string.IsNullOrEmpty(evtname) || string.IsNullOrEmpty(time) || logs == null || shortlogs == null || userName == null)
+            if (string.IsNullOrEmpty(evtname) || string.IsNullOrEmpty(time) || msg == null || shortmsg == null || userName == null)
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
-            resultApi = NorreLia.Net.LibClass.EventLib.EventConfirm(logs.ToString(), shortlogs.ToString(), tels.ToString(), evtname.ToString(), time.ToString(), userName.ToString());
+            resultApi = NorreLia.Net.LibClass.EventLib.EventConfirm(msg.ToString(), shortmsg.ToString(), tels.ToString(), evtname.ToString(), time.ToString(), userName.ToString());
             return resultApi;
         }
         /// <summary>

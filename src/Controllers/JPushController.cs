@@ -27,8 +27,8 @@ namespace NorreLia.Net.Controllers
             if (string.IsNullOrEmpty(Str))
                 return ApiCode.Code1003(DT);
            
-            string CurUser = Request.Headers.Authorization.Scheme;
-            DT= JPushLib.AddPushID(Str,Str2,Str3,Str4, CurUser);
+            string token = Request.Headers.Authorization.Scheme;
+            DT= JPushLib.AddPushID(Str,Str2,Str3,Str4, token);
             return DT;
         }
 
@@ -57,8 +57,8 @@ namespace NorreLia.Net.Controllers
             if (string.IsNullOrEmpty(Str))
                 return ApiCode.Code1003(DT);
 
-            string CurUser = Request.Headers.Authorization.Scheme;
-            DT = JPushLib.SendMessageForID(Str, Str2, CurUser);
+            string token = Request.Headers.Authorization.Scheme;
+            DT = JPushLib.SendMessageForID(Str, Str2, token);
             return DT;
         }
     }

@@ -17,8 +17,8 @@ namespace NorreLia.Net.Controllers
         [HttpPost]
         public object get_addin_module()
         {
-            string CurUser = Request.Headers.Authorization.Scheme;
-            DataResult DT = PermissionLib.GetAddinModule(CurUser);
+            string token = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.GetAddinModule(token);
             return DT;
         }
 
@@ -29,8 +29,8 @@ namespace NorreLia.Net.Controllers
         [HttpPost]
         public object get_equip_pages()
         {
-            string CurUser = Request.Headers.Authorization.Scheme;
-            DataResult DT = PermissionLib.GetEquipPages(CurUser);
+            string token = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.GetEquipPages(token);
             return DT;
         }
 
@@ -41,8 +41,8 @@ namespace NorreLia.Net.Controllers
         [HttpPost]
         public object get_user_item()
         {
-            string CurUser = Request.Headers.Authorization.Scheme;
-            DataResult DT = PermissionLib.UserItemList(CurUser);
+            string token = Request.Headers.Authorization.Scheme;
+            DataResult DT = PermissionLib.UserItemList(token);
             return DT;
         }
 

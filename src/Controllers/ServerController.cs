@@ -196,8 +196,8 @@ namespace NorreLia.Net.Controllers
         public object version_adapt(JObject obj)
         {
             dynamic temp = obj;
-            string formPath = temp.fromPath;
-            DataResult dr = ServerLib.VersionAutoUpdate(formPath);
+            string fromPath = temp.fromPath;
+            DataResult dr = ServerLib.VersionAutoUpdate(fromPath);
             return dr;
         }
     }

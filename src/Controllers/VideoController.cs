@@ -14,8 +14,8 @@ namespace NorreLia.Net.Controllers
         [SQLCheckFilter]
         public object video_config()
         {
-            string json = Request.Headers.Authorization.Scheme;
-            object resultBack = VideoLib.VideoConfigs(json);
+            string token = Request.Headers.Authorization.Scheme;
+            object resultBack = VideoLib.VideoConfigs(token);
             return resultBack;
         }
 
@@ -28,16 +28,16 @@ namespace NorreLia.Net.Controllers
         {
             DataResult result = new DataResult();
 
-            dynamic test = obj;
-            string eqpNo = test.equip_no;
+            dynamic data = obj;
+            string eqpNo = data.equip_no;
 
             if (string.IsNullOrEmpty(eqpNo))
             {
                 return ApiCode.Code1003(result);
             }
 
-            string json = Request.Headers.Authorization.Scheme;
-            result = VideoLib.VideoInfor(eqpNo.ToString(), json);
+            string token = Request.Headers.Authorization.Scheme;
+            result = VideoLib.VideoInfor(eqpNo.ToString(), token);
 
             return result;
         }

@@ -49,9 +49,9 @@ namespace NorreLia.Net.LibClass
                 {
                     string[] event_Level = event_Level_list.Split(',');//选择事件等级
 
-                    string user = (string)Result.data;
+                    string eqnolist = (string)Result.data;
 
-                    string[][] item = meth.EquipListSp(user);
+                    string[][] item = meth.EquipListSp(eqnolist);
                     string[] list_equip = item[0];
                     string[] list_spEquip = item[1];
 
@@ -91,7 +91,7 @@ namespace NorreLia.Net.LibClass
                             }
                         }
 
-                        if (user == "true")
+                        if (eqnolist == "true")
                         {
                             bl_1 = bl_2 = false;
                         }
@@ -137,8 +137,8 @@ namespace NorreLia.Net.LibClass
                 {
                     string[] event_Level = event_Level_list.Split('/');//选择事件等级
 
-                    string user = (string)Result.data;
-                    string[][] item = meth.EquipListSp(user);
+                    string eqnolist = (string)Result.data;
+                    string[][] item = meth.EquipListSp(eqnolist);
                     string[] list_equip = item[0];
                     string[] list_spEquip = item[1];
 
@@ -190,7 +190,7 @@ namespace NorreLia.Net.LibClass
                             }
                         }
 
-                        if (user == "true")
+                        if (eqnolist == "true")
                         {
                             bl_1 = bl_2 = false;
                         }
@@ -347,8 +347,8 @@ namespace NorreLia.Net.LibClass
                 {
                     if (Result.code == 200)
                     {
-                        string user = (string)Result.data;
-                        string where = "";
+                        string eqnolist = (string)Result.data;
+                        string sql = "";
 
                         //带时间区间查询
                         string timeConnect = meth.SQLTimeConnect(times);
@@ -356,11 +356,11 @@ namespace NorreLia.Net.LibClass
 
                         if (tableName == "YcYxEvt")
                         {
-                            if (user != "true")
+                            if (eqnolist != "true")
                             {
-                                if (user != "")
+                                if (eqnolist != "")
                                 {
-                                    equip_no_list = meth.EquipListUser(user, equip_no_list);
+                                    equip_no_list = meth.EquipListUser(eqnolist, equip_no_list);
                                 }
                                 else
                                 {
@@ -368,37 +368,37 @@ namespace NorreLia.Net.LibClass
                                 }
                             }
 
-                            string equip_no = meth.SQLEquipConnect(equip_no_list, tableName);
+                            string equipCondition = meth.SQLEquipConnect(equip_no_list, tableName);
 
-                            if (equip_no != "")
+                            if (equipCondition != "")
                             {
-                                where = "select equip_nm,event,time from Equip,YcYxEvt where (Equip.equip_no = YcYxEvt.equip_no " + equip_no + " and " + timeConnect + " order by time desc";
+                                sql = "select equip_nm,event,time from Equip,YcYxEvt where (Equip.equip_no = YcYxEvt.equip_no " + equipCondition + " and " + timeConnect + " order by time desc";
                             }
                         }
                         else if (tableName == "SetEvt")
                         {
-                            if (user != "true")
+                            if (eqnolist != "true")
                             {
-                                if (user != "")
+                                if (eqnolist != "")
                                 {
-                                    equip_no_list = meth.EquipListUser(user, equip_no_list);
+                                    equip_no_list = meth.EquipListUser(eqnolist, equip_no_list);
                                 }
                                 else
                                 {
                                     equip_no_list = "";
                                 }
                             }
-                            string equip_no = meth.SQLEquipConnect(equip_no_list, tableName);
-                            if (equip_no != "")
+                            string equipCondition = meth.SQLEquipConnect(equip_no_list, tableName);
+                            if (equipCondition != "")
                             {
-                                where = "select equip_nm,event,operator,time from Equip,SetEvt where (Equip.equip_no = SetEvt.equip_no " + equip_no + " and " + timeConnect + " order by time desc";
+                                sql = "select equip_nm,event,operator,time from Equip,SetEvt where (Equip.equip_no = SetEvt.equip_no " + equipCondition + " and " + timeConnect + " order by time desc";
                             }
                         }
                         else if (tableName == "SysEvt")
                         {
-                            if (user == "true")
+                            if (eqnolist == "true")
                             {
-                                where = "select event,time from SysEvt where " + timeConnect + " order by time desc";
+                                sql = "select event,time from SysEvt where " + timeConnect + " order by time desc";
                             }
                         }
                         else
@@ -410,9 +410,9 @@ namespace NorreLia.Net.LibClass
 
                         DataTable dt_1 = new DataTable();
 
-                        if (where != "")
+                        if (sql != "")
                         {
-                            dt_1 = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(where);
+                            dt_1 = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql);
 
                             // 排序
                             DataView view = dt_1.DefaultView;
@@ -423,7 +423,7 @@ namespace NorreLia.Net.LibClass
                         }
                         else
                         {
-                            if (user != "true")
+                            if (eqnolist != "true")
                             {
                                 Result = ApiCode.Code1005(Result);
                             }

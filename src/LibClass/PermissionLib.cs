@@ -267,19 +267,19 @@ namespace NorreLia.Net.LibClass
             {
                 if (rData.code == 200)
                 {
-                    string user = (string)rData.data;
+                    string ids = (string)rData.data;
                     string select_sql = "";
-                    if (user == "true")
+                    if (ids == "true")
                     {
                         select_sql = "select * from [GWAddinModule]";
                     }
-                    else if (user == "")
+                    else if (ids == "")
                     {
                         rData = ApiCode.Code1005(rData);//用户没有分配权限
                     }
                     else
                     {
-                        select_sql = "select * from [GWAddinModule] where ID in(" + user + ")";
+                        select_sql = "select * from [GWAddinModule] where ID in(" + ids + ")";
                     }
 
                     if (select_sql != "")
@@ -310,19 +310,19 @@ namespace NorreLia.Net.LibClass
             {
                 if (rData.code == 200)
                 {
-                    string user = (string)rData.data;
+                    string ids = (string)rData.data;
                     string select_sql = "";
-                    if (user == "true")
+                    if (ids == "true")
                     {
                         select_sql = "select * from [GWEquipPages]";
                     }
-                    else if (user == "")
+                    else if (ids == "")
                     {
                         rData = ApiCode.Code1005(rData);//用户没有分配权限
                     }
                     else
                     {
-                        select_sql = "select * from [GWEquipPages] where ID in(" + user + ")";
+                        select_sql = "select * from [GWEquipPages] where ID in(" + ids + ")";
                     }
 
                     if (select_sql != "")
@@ -344,35 +344,35 @@ namespace NorreLia.Net.LibClass
         /// 添加权限表
         /// </summary>
         /// <param name="update">要添加的表</param>
-        /// <param name="name">表名</param>
-        public static DataResult AddWebRole(string update, string name)
+        /// <param name="tableName">表名</param>
+        public static DataResult AddWebRole(string update, string tableName)
         {
             DataResult rData = new DataResult();
             try
             {
-                rData = ServerLib.GetDataTableSQL("select count(*) from " + name + " where WebPage='xxx'");
+                rData = ServerLib.GetDataTableSQL("select count(*) from " + tableName + " where WebPage='xxx'");
                 if (rData.data == null)
                 {
-                    ServerLib.ExecuteSQL("alter table " + name + " add WebPage char(1)");
+                    ServerLib.ExecuteSQL("alter table " + tableName + " add WebPage char(1)");
                 }
 
                 string[] list = update.Split(new char[] { '|' });
                 int count = 0;
 
 
-                string names = "";
-                if (name == "GWAddinModule")
+                string columnName = "";
+                if (tableName == "GWAddinModule")
                 {
-                    names = "ClassName";
+                    columnName = "ClassName";
                 }
                 else
                 {
-                    names = "Pages";
+                    columnName = "Pages";
                 }
 
                 for (int i = 0; i < list.Length; i++)
                 {
-                    DataResult d_Result = ServerLib.ExecuteSQL("insert into " + name + "(ID,Name," + names + ",MultiScreens,WebPage) values(" + list[i] + ")");
+                    DataResult d_Result = ServerLib.ExecuteSQL("insert into " + tableName + "(ID,Name," + columnName + ",MultiScreens,WebPage) values(" + list[i] + ")");
                     count += (int)d_Result.data;
                 }
                 rData.data = count;

@@ -99,10 +99,10 @@ namespace NorreLia.Net.LibClass
                     Dictionary<int, myEquipItem> _myEquipItemsDict = Proxy_DataCenter.EqpItemDict;
                     List<myProxy_EquipItem> _myProxy_EquipItem = new List<myProxy_EquipItem>();
 
-                    string str = (string)result.data;
-                    if (str != "true")
+                    string eqnolist = (string)result.data;
+                    if (eqnolist != "true")
                     {
-                        string[] list = Libs.meth.EquipList(str);
+                        string[] list = Libs.meth.EquipList(eqnolist);
                         foreach (myEquipItem li in _myEquipItemsDict.Values)
                         {
                             foreach (string l in list)
@@ -148,10 +148,10 @@ namespace NorreLia.Net.LibClass
                     myEquipItem myei;
 
 
-                    string str = (string)result.data;
-                    if (str != "true")
+                    string eqnolist = (string)result.data;
+                    if (eqnolist != "true")
                     {
-                        string[] list = Libs.meth.EquipList(str);
+                        string[] list = Libs.meth.EquipList(eqnolist);
                         bool ul_boo = true;
                         foreach (string l in list)
                         {
@@ -197,10 +197,10 @@ namespace NorreLia.Net.LibClass
                     int eq_index = int.Parse(equip_no);
                     myEquipItem myei;
 
-                    string str = (string)result.data;
-                    if (str != "true")
+                    string eqnolist = (string)result.data;
+                    if (eqnolist != "true")
                     {
-                        string[] list = Libs.meth.EquipList(str);
+                        string[] list = Libs.meth.EquipList(eqnolist);
                         bool ul_boo = true;
                         foreach (string l in list)
                         {
@@ -552,8 +552,8 @@ namespace NorreLia.Net.LibClass
                 if (result.code == 200)
                 {
                     if ((string)result.data != "true") {
-                        string userid = (string)result.data;
-                        equip_no_list = Libs.meth.EquipListUser(userid, equip_no_list);
+                        string eqnolist = (string)result.data;
+                        equip_no_list = Libs.meth.EquipListUser(eqnolist, equip_no_list);
 
                     }
 
@@ -611,8 +611,8 @@ namespace NorreLia.Net.LibClass
 
                     if ((string)result.data != "true")
                     {
-                        string userid = (string)result.data;
-                        equip_no = Libs.meth.EquipListUser(userid, equip_no);
+                        string eqnolist = (string)result.data;
+                        equip_no = Libs.meth.EquipListUser(eqnolist, equip_no);
                     }
 
                     int setNoValue;
@@ -622,22 +622,22 @@ namespace NorreLia.Net.LibClass
                     }
                     else
                     {
-                        string conditionStr = "";
+                        string sqlStr = "";
                         if (table_name == "ycp")
                         {
-                            conditionStr = "select * from ycp where equip_no=" + equip_no + " and yc_no=" + setNoValue + " order by equip_no,yc_no asc";
+                            sqlStr = "select * from ycp where equip_no=" + equip_no + " and yc_no=" + setNoValue + " order by equip_no,yc_no asc";
                         }
                         else if (table_name == "yxp")
                         {
-                            conditionStr = "select * from yxp where equip_no=" + equip_no + " and yx_no=" + setNoValue + " order by equip_no,yx_no asc";
+                            sqlStr = "select * from yxp where equip_no=" + equip_no + " and yx_no=" + setNoValue + " order by equip_no,yx_no asc";
                         }
                         else if (table_name == "SetParm")
                         {
-                            conditionStr = "select * from SetParm where equip_no=" + equip_no + " and set_no=" + setNoValue + " order by equip_no,set_no asc";
+                            sqlStr = "select * from SetParm where equip_no=" + equip_no + " and set_no=" + setNoValue + " order by equip_no,set_no asc";
                         }
 
                         DataTable datatable = new DataTable();
-                        datatable = DataCenter.db_proxy.GetDataTableFromSQL(conditionStr);
+                        datatable = DataCenter.db_proxy.GetDataTableFromSQL(sqlStr);
                         result.data = datatable;
                     }
                 }

@@ -17,18 +17,18 @@ namespace NorreLia.Net.LibClass
             DataResult dataResult = new DataResult();
             try
             {
-                Version currVersion = null;
-                Version newVersion = new Version(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
-                string uploadAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
-                if(uploadAddr==""||uploadAddr==null)
+                Version serverVersion = null;
+                Version localVersion = new Version(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
+                string updateAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
+                if(updateAddr==""||updateAddr==null)
                 {
-                    uploadAddr = "http://update.example:8095/api/Server/version/";
+                    updateAddr = "http://update.example:8095/api/Server/version/";
                 }
                 else
                 {
-                    uploadAddr = uploadAddr + "api/Server/version";
+                    updateAddr = updateAddr + "api/Server/version";
                 }
-                HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(uploadAddr);
+                HttpWebRequest httpRequest = (HttpWebRequest)HttpWebRequest.Create(updateAddr);
                 httpRequest.Method = "GET";
                 HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
                 Stream responseStream = httpResponse.GetResponseStream();
@@ -43,8 +43,8 @@ namespace NorreLia.Net.LibClass
                         Dictionary<string, object> rootHttpData = rootResultModel["HttpData"] as Dictionary<string, object>;
                         if((int)rootHttpData["code"]==200)
                         {
-                            currVersion = new Version(rootHttpData["data"].ToString());
-                            if (currVersion > newVersion)
+                            serverVersion = new Version(rootHttpData["data"].ToString());
+                            if (serverVersion > localVersion)
                             {
                                 dataResult.data = "1";
                             }
@@ -70,16 +70,16 @@ namespace NorreLia.Net.LibClass
             DataResult dataResult = new DataResult();
             try
             {
-                string uploadAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
-                if (uploadAddr == "" || uploadAddr == null)
+                string updateAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
+                if (updateAddr == "" || updateAddr == null)
                 {
-                    uploadAddr = "http://update.example:8095/down/" + version + "/";
+                    updateAddr = "http://update.example:8095/down/" + version + "/";
                 }
                 else
                 {
-                    uploadAddr = uploadAddr + "down/"+version+"/";
+                    updateAddr = updateAddr + "down/"+version+"/";
                 }
-                DirectoryInfo updDI = new DirectoryInfo(uploadAddr);
+                DirectoryInfo updDI = new DirectoryInfo(updateAddr);
                 List<Object> delFileList = new List<object>();
                 foreach (FileInfo fi in updDI.GetFiles())
                 {
