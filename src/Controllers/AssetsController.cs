@@ -17,17 +17,17 @@ namespace NorreLia.Net.Controllers
         [HttpPost]
         public object add_record()
         {
-            Methods MF = new Methods();
+            Methods meth = new Methods();
             DataResult DT = new DataResult();//错误结构
-            string Str = HttpContext.Current.Request["zcid"];
-            string Str2 = HttpContext.Current.Request["record"];
-            HttpFileCollection HF = HttpContext.Current.Request.Files;
-            if (string.IsNullOrEmpty(Str) || string.IsNullOrEmpty(Str2))
+            string zcid = HttpContext.Current.Request["zcid"];
+            string record = HttpContext.Current.Request["record"];
+            HttpFileCollection files = HttpContext.Current.Request.Files;
+            if (string.IsNullOrEmpty(zcid) || string.IsNullOrEmpty(record))
             {
                 return ApiCode.Code1003(DT);
             }
-            List<byte[]> LT = MF.HttpFilesToByteList(HF);
-            DT = AssetsLib.AddWeihuRecord4ZC(Str.ToString(), Str2.ToString(), LT);
+            List<byte[]> fileList = meth.HttpFilesToByteList(files);
+            DT = AssetsLib.AddWeihuRecord4ZC(zcid.ToString(), record.ToString(), fileList);
             return DT;
         }
 
@@ -42,12 +42,12 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.zcid;  
-            if (string.IsNullOrEmpty(Str))
+            string zcid = data.zcid;  
+            if (string.IsNullOrEmpty(zcid))
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.RemoveWeihuRecord4ZC(Str.ToString());
+            DT = AssetsLib.RemoveWeihuRecord4ZC(zcid.ToString());
             return DT;
         }
 
@@ -62,13 +62,13 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.zcid;  
-            string Str2 = data.bs;  
-            if (string.IsNullOrEmpty(Str) || string.IsNullOrEmpty(Str2))
+            string zcid = data.zcid;  
+            string bs = data.bs;  
+            if (string.IsNullOrEmpty(zcid) || string.IsNullOrEmpty(bs))
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.SendImageToSvr(Str.ToString(), Str2.ToString());
+            DT = AssetsLib.SendImageToSvr(zcid.ToString(), bs.ToString());
             return DT;
         }
 
@@ -83,12 +83,12 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.zcid;
-            if (string.IsNullOrEmpty(Str))
+            string zcid = data.zcid;
+            if (string.IsNullOrEmpty(zcid))
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.GetImageFromSvr(Str.ToString());
+            DT = AssetsLib.GetImageFromSvr(zcid.ToString());
             return DT;
         }
 

@@ -20,15 +20,15 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.id;
-            string Str2 = data.phoneName;
-            string Str3 = data.phoneModel;
-            string Str4 = data.phoneVersion;
-            if (string.IsNullOrEmpty(Str))
+            string id = data.id;
+            string phoneName = data.phoneName;
+            string phoneModel = data.phoneModel;
+            string phoneVersion = data.phoneVersion;
+            if (string.IsNullOrEmpty(id))
                 return ApiCode.Code1003(DT);
            
             string token = Request.Headers.Authorization.Scheme;
-            DT= JPushLib.AddPushID(Str,Str2,Str3,Str4, token);
+            DT= JPushLib.AddPushID(id,phoneName,phoneModel,phoneVersion, token);
             return DT;
         }
 
@@ -52,13 +52,13 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.id;
-            string Str2 = data.message;
-            if (string.IsNullOrEmpty(Str))
+            string id = data.id;
+            string message = data.message;
+            if (string.IsNullOrEmpty(id))
                 return ApiCode.Code1003(DT);
 
             string token = Request.Headers.Authorization.Scheme;
-            DT = JPushLib.SendMessageForID(Str, Str2, token);
+            DT = JPushLib.SendMessageForID(id, message, token);
             return DT;
         }
     }

@@ -57,11 +57,11 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.update;
-            if (string.IsNullOrEmpty(Str))
+            string update = data.update;
+            if (string.IsNullOrEmpty(update))
                 return ApiCode.Code1003(DT);
 
-            DT = PermissionLib.AddWebRole(Str.ToString(), "GWAddinModule");
+            DT = PermissionLib.AddWebRole(update.ToString(), "GWAddinModule");
             return DT;
         }
 
@@ -76,11 +76,11 @@ namespace NorreLia.Net.Controllers
         {
             DataResult DT = new DataResult();
             dynamic data = obj;
-            string Str = data.update;
-            if (string.IsNullOrEmpty(Str))
+            string update = data.update;
+            if (string.IsNullOrEmpty(update))
                 return ApiCode.Code1003(DT);
 
-            DT = PermissionLib.AddWebRole(Str.ToString(), "GWEquipPages");
+            DT = PermissionLib.AddWebRole(update.ToString(), "GWEquipPages");
             return DT;
         }
     }

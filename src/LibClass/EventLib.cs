@@ -60,57 +60,57 @@ namespace NorreLia.Net.LibClass
                     {
                         evs = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
                     }
-                    List<myRealTimeEventItem> remList = new List<myRealTimeEventItem>();
+                    List<myRealTimeEventItem> events = new List<myRealTimeEventItem>();
 
-                    foreach (myRealTimeEventItem item2 in evs)
+                    foreach (myRealTimeEventItem evt in evs)
                     {
                         //除特定设备
-                        bool bl_1 = true;
+                        bool otherEquip = true;
                         if(list_equip!=null)
                         {
                             foreach (string str in list_equip)
                             {
-                                if (str == item2.Equipno.ToString())
+                                if (str == evt.Equipno.ToString())
                                 {
-                                    bl_1 = false;
+                                    otherEquip = false;
                                 }
                             }
                         }
 
                         //除特定项
-                        bool bl_2 = true;
+                        bool otherItem = true;
                         if (list_spEquip != null)
                         {
                             for (int i = 0; i < list_spEquip.Length; i++)
                             {
                                 string[] sp_item = list_spEquip[i].Split('.');
-                                if (sp_item[0] == item2.Equipno.ToString() && sp_item[1] == item2.Ycyxno.ToString())
+                                if (sp_item[0] == evt.Equipno.ToString() && sp_item[1] == evt.Ycyxno.ToString())
                                 {
-                                    bl_2 = false;
+                                    otherItem = false;
                                 }
                             }
                         }
 
                         if (eqnolist == "true")
                         {
-                            bl_1 = bl_2 = false;
+                            otherEquip = otherItem = false;
                         }
 
-                        if (bl_1 && bl_2)
+                        if (otherEquip && otherItem)
                         {
                             continue;
                         }
 
                         for (int i = 0; i < event_Level.Length; i++)
                         {
-                            if (item2.Level == int.Parse(event_Level[i]))
+                            if (evt.Level == int.Parse(event_Level[i]))
                             {
-                                remList.Add(item2);
+                                events.Add(evt);
                                 break;
                             }
                         }
                     }
-                    Result.data = remList;
+                    Result.data = events;
                 }
                 return Result;
             }
@@ -161,48 +161,48 @@ namespace NorreLia.Net.LibClass
                     int count3 = 0;
                     int count4 = 0;
                     int count5 = 0;
-                    foreach (myRealTimeEventItem item2 in evs)
+                    foreach (myRealTimeEventItem evt in evs)
                     {
                         //除特定设备
-                        bool bl_1 = true;
+                        bool otherEquip = true;
                         if (list_equip != null)
                         {
                             foreach (string str in list_equip)
                             {
-                                if (str == item2.Equipno.ToString())
+                                if (str == evt.Equipno.ToString())
                                 {
-                                    bl_1 = false;
+                                    otherEquip = false;
                                 }
                             }
                         }
 
                         //除特定项
-                        bool bl_2 = true;
+                        bool otherItem = true;
                         if (list_spEquip != null)
                         {
                             for (int i = 0; i < list_spEquip.Length; i++)
                             {
                                 string[] sp_item = list_spEquip[i].Split('.');
-                                if (sp_item[0] == item2.Equipno.ToString() && sp_item[1] == item2.Ycyxno.ToString())
+                                if (sp_item[0] == evt.Equipno.ToString() && sp_item[1] == evt.Ycyxno.ToString())
                                 {
-                                    bl_2 = false;
+                                    otherItem = false;
                                 }
                             }
                         }
 
                         if (eqnolist == "true")
                         {
-                            bl_1 = bl_2 = false;
+                            otherEquip = otherItem = false;
                         }
 
-                        if (bl_1 && bl_2)
+                        if (otherEquip && otherItem)
                         {
                             continue;
                         }
 
                         for (int i = 0; i < level_all[0].Length; i++)
                         {
-                            if (level_all[0][i] == item2.Level.ToString())
+                            if (level_all[0][i] == evt.Level.ToString())
                             {
                                 count1++;
                                 break;
@@ -210,7 +210,7 @@ namespace NorreLia.Net.LibClass
                         }
                         for (int i = 0; i < level_all[1].Length; i++)
                         {
-                            if (level_all[1][i] == item2.Level.ToString())
+                            if (level_all[1][i] == evt.Level.ToString())
                             {
                                 count2++;
                                 break;
@@ -218,7 +218,7 @@ namespace NorreLia.Net.LibClass
                         }
                         for (int i = 0; i < level_all[2].Length; i++)
                         {
-                            if (level_all[2][i] == item2.Level.ToString())
+                            if (level_all[2][i] == evt.Level.ToString())
                             {
                                 count3++;
                                 break;
@@ -226,7 +226,7 @@ namespace NorreLia.Net.LibClass
                         }
                         for (int i = 0; i < level_all[3].Length; i++)
                         {
-                            if (level_all[3][i] == item2.Level.ToString())
+                            if (level_all[3][i] == evt.Level.ToString())
                             {
                                 count4++;
                                 break;
@@ -234,7 +234,7 @@ namespace NorreLia.Net.LibClass
                         }
                         for (int i = 0; i < level_all[4].Length; i++)
                         {
-                            if (level_all[4][i] == item2.Level.ToString())
+                            if (level_all[4][i] == evt.Level.ToString())
                             {
                                 count5++;
                                 break;
@@ -268,43 +268,43 @@ namespace NorreLia.Net.LibClass
 
             try
             {
-                List<myRealTimeEventItem> myrreList = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
-                AlarmCenter.DataCenter.myRealTimeEventItem rreItem = null;
-                foreach (AlarmCenter.DataCenter.myRealTimeEventItem item in myrreList)
+                List<myRealTimeEventItem> eventList = AlarmCenter.DataCenter.Proxy_DataCenter.RealTimeEventList.ToList();
+                AlarmCenter.DataCenter.myRealTimeEventItem eventItem = null;
+                foreach (AlarmCenter.DataCenter.myRealTimeEventItem item in eventList)
                 {
                     if (item.EventMsg.Equals(procName) && item.Time.ToString("yyyy-MM-dd HH:mm:ss.ffffff").Equals(procTime))
                     {
-                        rreItem = item;
+                        eventItem = item;
                     }
                 }
-                if (rreItem == null)
+                if (eventItem == null)
                 {
                     return ApiCode.Code1004(Result, "事件不存在");
                 }
 
 
-                rreItem.bConfirmed = true;
-                rreItem.Proc_advice_Msg = procMsg;
-                rreItem.Dt_Confirmed = DateTime.Now;
-                rreItem.User_Confirmed = userName;
+                eventItem.bConfirmed = true;
+                eventItem.Proc_advice_Msg = procMsg;
+                eventItem.Dt_Confirmed = DateTime.Now;
+                eventItem.User_Confirmed = userName;
 
-                WcfRealTimeEventItem rreitem = new WcfRealTimeEventItem();
-                rreitem.bConfirmed = rreItem.bConfirmed;
-                rreitem.Dt_Confirmed = rreItem.Dt_Confirmed;
-                rreitem.Equipno = rreItem.Equipno;
-                rreitem.EventMsg = procName;
-                rreitem.Level = rreItem.Level;
-                rreitem.Proc_advice_Msg = rreItem.Proc_advice_Msg;
-                rreitem.Time = rreItem.Time;
-                rreitem.Type = rreItem.Type;
-                rreitem.User_Confirmed = rreItem.User_Confirmed;
-                rreitem.Wavefile = rreItem.Wavefile;
-                rreitem.Ycyxno = rreItem.Ycyxno;
-                rreitem.Related_pic = rreItem.Related_pic;
-                rreitem.m_related_video = rreItem.related_video;
-                rreitem.m_PlanNo = rreItem.PlanNo;
+                WcfRealTimeEventItem wcfItem = new WcfRealTimeEventItem();
+                wcfItem.bConfirmed = eventItem.bConfirmed;
+                wcfItem.Dt_Confirmed = eventItem.Dt_Confirmed;
+                wcfItem.Equipno = eventItem.Equipno;
+                wcfItem.EventMsg = procName;
+                wcfItem.Level = eventItem.Level;
+                wcfItem.Proc_advice_Msg = eventItem.Proc_advice_Msg;
+                wcfItem.Time = eventItem.Time;
+                wcfItem.Type = eventItem.Type;
+                wcfItem.User_Confirmed = eventItem.User_Confirmed;
+                wcfItem.Wavefile = eventItem.Wavefile;
+                wcfItem.Ycyxno = eventItem.Ycyxno;
+                wcfItem.Related_pic = eventItem.Related_pic;
+                wcfItem.m_related_video = eventItem.related_video;
+                wcfItem.m_PlanNo = eventItem.PlanNo;
 
-                AlarmCenter.DataCenter.DataCenter.proxy.ConfirmedRealTimeEventItem(rreitem);
+                AlarmCenter.DataCenter.DataCenter.proxy.ConfirmedRealTimeEventItem(wcfItem);
 
                 string[] tel_Item = telStr.Split(',');
 
@@ -313,7 +313,7 @@ namespace NorreLia.Net.LibClass
                     //发短信
                     foreach (string tel in tel_Item)
                     {
-                        string sms_text = string.Format("事件：{0} 处理意见：{1} 发送人：{2}", rreItem.EventMsg, procMsg, rreItem.User_Confirmed);
+                        string sms_text = string.Format("事件：{0} 处理意见：{1} 发送人：{2}", eventItem.EventMsg, procMsg, eventItem.User_Confirmed);
                         AlarmCenter.DataCenter.DataCenter.proxy.SendSMS(tel, sms_text);
                     }
                 }
@@ -408,18 +408,18 @@ namespace NorreLia.Net.LibClass
                         }
 
 
-                        DataTable dt_1 = new DataTable();
+                        DataTable dt = new DataTable();
 
                         if (sql != "")
                         {
-                            dt_1 = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql);
+                            dt = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(sql);
 
                             // 排序
-                            DataView view = dt_1.DefaultView;
+                            DataView view = dt.DefaultView;
                             view.Sort = "time";
-                            dt_1 = view.ToTable();
+                            dt = view.ToTable();
 
-                            Result.data = dt_1;
+                            Result.data = dt;
                         }
                         else
                         {
@@ -429,7 +429,7 @@ namespace NorreLia.Net.LibClass
                             }
                             else
                             {
-                                Result.data = dt_1;
+                                Result.data = dt;
                             }
                         }
 

@@ -67,19 +67,19 @@ namespace NorreLia.Net.LibClass
                     {
                         string list = "";
                         //可浏览设备
-                        List<int> li = p_user.Role_List[0].Browse_Equip_List;
-                        foreach (int item2 in li)
+                        List<int> equips = p_user.Role_List[0].Browse_Equip_List;
+                        foreach (int entry in equips)
                         {
-                            list += item2 + ",";
+                            list += entry + ",";
                         }
                         list = list.TrimEnd(',');
                         list += ";";
 
                         //可浏览设备特定项
-                        List<string> li2 = p_user.Role_List[0].Browse_SpecialEquip_List;
-                        foreach (string item2 in li2)
+                        List<string> items = p_user.Role_List[0].Browse_SpecialEquip_List;
+                        foreach (string entry in items)
                         {
-                            list += item2 + ",";
+                            list += entry + ",";
                         }
                         list = list.TrimEnd(',');
                         rData.data = list;
@@ -125,18 +125,18 @@ namespace NorreLia.Net.LibClass
                         string list = "";
 
                         //可控制设备
-                        List<int> li = p_user.Role_List[0].Control_Equip_List;
-                        foreach (int item2 in li)
+                        List<int> equips = p_user.Role_List[0].Control_Equip_List;
+                        foreach (int entry in equips)
                         {
-                            list += item2 + ",";
+                            list += entry + ",";
                         }
                         list = list.TrimEnd(',');
                         list += ";";
                         //可控制设置项
-                        List<string> li2 = p_user.Role_List[0].Control_SetItem_List;
-                        foreach (string item2 in li2)
+                        List<string> items = p_user.Role_List[0].Control_SetItem_List;
+                        foreach (string entry in items)
                         {
-                            list += item2 + ",";
+                            list += entry + ",";
                         }
                         list = list.TrimEnd(',');
                         rData.data = list;
@@ -230,18 +230,18 @@ namespace NorreLia.Net.LibClass
                 string list = "";
                 if (listName == "AddinModule_List")
                 {
-                    List<int> li = p_user.Role_List[0].AddinModule_List;
-                    foreach (int item2 in li)
+                    List<int> ids = p_user.Role_List[0].AddinModule_List;
+                    foreach (int entry in ids)
                     {
-                        list += item2 + ",";
+                        list += entry + ",";
                     }
                 }
                 else if (listName == "Browse_Pages_List")
                 {
-                    List<int> li = p_user.Role_List[0].Browse_Pages_List;
-                    foreach (int item2 in li)
+                    List<int> ids = p_user.Role_List[0].Browse_Pages_List;
+                    foreach (int entry in ids)
                     {
-                        list += item2 + ",";
+                        list += entry + ",";
                     }
                 }
 

@@ -57,7 +57,7 @@ namespace NorreLia.Net.LibClass
 
         private static GWEquipTreeItem[] GWEquipTreeLists(GWEquipTreeItem[] tree, string[] equip_no_list)
         {
-            List<GWEquipTreeItem> resultlg = new List<GWEquipTreeItem>();
+            List<GWEquipTreeItem> items = new List<GWEquipTreeItem>();
             foreach (GWEquipTreeItem gweq in tree) {
                 if (gweq.GWEquipTreeItems == null)
                 {
@@ -66,7 +66,7 @@ namespace NorreLia.Net.LibClass
                     {
                         if (gweq.EquipNo == equip_no)
                         {
-                            resultlg.Add(gweq);
+                            items.Add(gweq);
                             break;
                         }
                     }
@@ -74,12 +74,12 @@ namespace NorreLia.Net.LibClass
                 else {
                     gweq.GWEquipTreeItems = GWEquipTreeLists(gweq.GWEquipTreeItems, equip_no_list);
                     if (gweq.GWEquipTreeItems.Length > 0) {
-                        resultlg.Add(gweq);
+                        items.Add(gweq);
                     }
                 }
             }
 
-            return resultlg.ToArray();
+            return items.ToArray();
         }
         #endregion
 
@@ -152,16 +152,16 @@ namespace NorreLia.Net.LibClass
                     if (eqnolist != "true")
                     {
                         string[] list = Libs.meth.EquipList(eqnolist);
-                        bool ul_boo = true;
+                        bool denied = true;
                         foreach (string l in list)
                         {
                             if (l == equip_no)
                             {
-                                ul_boo = false;
+                                denied = false;
                                 break;
                             }
                         }
-                        if (ul_boo) {
+                        if (denied) {
                             return ApiCode.Code1005(result);
                         }
                     }
@@ -201,16 +201,16 @@ namespace NorreLia.Net.LibClass
                     if (eqnolist != "true")
                     {
                         string[] list = Libs.meth.EquipList(eqnolist);
-                        bool ul_boo = true;
+                        bool denied = true;
                         foreach (string l in list)
                         {
                             if (l == equip_no)
                             {
-                                ul_boo = false;
+                                denied = false;
                                 break;
                             }
                         }
-                        if (ul_boo)
+                        if (denied)
                         {
                             return ApiCode.Code1005(result);
                         }
@@ -338,13 +338,13 @@ namespace NorreLia.Net.LibClass
                 if (result.code == 200)
                 {
                     int eq_index = int.Parse(equip_no);
-                    int row1 = int.Parse(set_no);
+                    int setNo = int.Parse(set_no);
                     string userNm = result.message;
 
                     if ((string)result.data == "true")
                     {
                         //调用方法
-                        DataCenter.proxy.SetParm1(eq_index, row1, userNm);
+                        DataCenter.proxy.SetParm1(eq_index, setNo, userNm);
                         result = ApiCode.Code201(result);
                     }
                     else
@@ -356,7 +356,7 @@ namespace NorreLia.Net.LibClass
                             if (l == equip_no + "." + set_no)
                             {
                                 //调用方法
-                                DataCenter.proxy.SetParm1(eq_index, row1, userNm);
+                                DataCenter.proxy.SetParm1(eq_index, setNo, userNm);
                                 result = ApiCode.Code201(result);
                                 break;
                             }
@@ -392,14 +392,14 @@ namespace NorreLia.Net.LibClass
                 if (result.code == 200)
                 {
                     int eq_index = int.Parse(equip_no);
-                    int row1 = int.Parse(set_no);
+                    int setNo = int.Parse(set_no);
                     string userNm = result.message;
 
 
                     if ((string)result.data == "true")
                     {
                         //调用方法
-                        DataCenter.proxy.SetParm1_1(eq_index, row1, value, userNm, false);
+                        DataCenter.proxy.SetParm1_1(eq_index, setNo, value, userNm, false);
                         result = ApiCode.Code201(result);
                     }
                     else
@@ -411,7 +411,7 @@ namespace NorreLia.Net.LibClass
                             if (l == equip_no + "." + set_no)
                             {
                                 //调用方法
-                                DataCenter.proxy.SetParm1_1(eq_index, row1, value, userNm, false);
+                                DataCenter.proxy.SetParm1_1(eq_index, setNo, value, userNm, false);
                                 result = ApiCode.Code201(result);
                                 break;
                             }
