@@ -27,7 +27,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(DT);
             }
             List<byte[]> fileList = meth.HttpFilesToByteList(files);
-            DT = AssetsLib.AddWeihuRecord4ZC(zcid.ToString(), record.ToString(), fileList);
+            DT = AssetsLib.AddWeihuRecord4ZC(zcid, record, fileList);
             return DT;
         }
 
@@ -47,7 +47,7 @@ namespace NorreLia.Net.Controllers
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.RemoveWeihuRecord4ZC(zcid.ToString());
+            DT = AssetsLib.RemoveWeihuRecord4ZC(zcid);
             return DT;
         }
 
@@ -68,7 +68,7 @@ namespace NorreLia.Net.Controllers
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.SendImageToSvr(zcid.ToString(), bs.ToString());
+            DT = AssetsLib.SendImageToSvr(zcid, bs);
             return DT;
         }
 
@@ -88,7 +88,7 @@ namespace NorreLia.Net.Controllers
             {
                 return ApiCode.Code1003(DT);
             }
-            DT = AssetsLib.GetImageFromSvr(zcid.ToString());
+            DT = AssetsLib.GetImageFromSvr(zcid);
             return DT;
         }
 

@@ -39,7 +39,7 @@ namespace NorreLia.Net.Controllers
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             string token = Request.Headers.Authorization.Scheme;
-            resultApi = NorreLia.Net.LibClass.EventLib.GetRealTimeEvent(levels.ToString(),token);
+            resultApi = NorreLia.Net.LibClass.EventLib.GetRealTimeEvent(levels,token);
             return resultApi;
         }
 
@@ -57,7 +57,7 @@ namespace NorreLia.Net.Controllers
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             string token = Request.Headers.Authorization.Scheme;
-            resultApi = NorreLia.Net.LibClass.EventLib.GetRealTimeEventCount(levels.ToString(), token);
+            resultApi = NorreLia.Net.LibClass.EventLib.GetRealTimeEventCount(levels, token);
             return resultApi;
         }
         /// <summary>
@@ -81,9 +81,8 @@ namespace NorreLia.Net.Controllers
             {
                 //电话号码拼接方式
                 //取出telUser里的所有administrator的值到sql语句中，查找出相应的手机号到tels
-                DataTable dt = new DataTable();
                 string sql = "select MobileTel from Administrator where Administrator in('" + string.Join("','", telUser.Split(new[] { "','" }, StringSplitOptions.None).Select(SqlText)) + "')";
-                dt = DataCenter.db_proxy.GetDataTableFromSQL(sql);
+                DataTable dt = DataCenter.db_proxy.GetDataTableFromSQL(sql);
 
                 string tel = "";
                 int n = dt.Rows.Count;
@@ -110,7 +109,7 @@ namespace NorreLia.Net.Controllers
             if (string.IsNullOrEmpty(evtname) || string.IsNullOrEmpty(time) || msg == null || shortmsg == null || userName == null)
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
-            resultApi = NorreLia.Net.LibClass.EventLib.EventConfirm(msg.ToString(), shortmsg.ToString(), tels.ToString(), evtname.ToString(), time.ToString(), userName.ToString());
+            resultApi = NorreLia.Net.LibClass.EventLib.EventConfirm(msg, shortmsg, tels, evtname, time, userName);
             return resultApi;
         }
         /// <summary>
@@ -128,7 +127,7 @@ namespace NorreLia.Net.Controllers
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             string token = Request.Headers.Authorization.Scheme;
-            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("YcYxEvt", times.ToString(), equip_nos.ToString(),token);
+            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("YcYxEvt", times, equip_nos,token);
             return resultApi;
         }
 
@@ -147,7 +146,7 @@ namespace NorreLia.Net.Controllers
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             string token = Request.Headers.Authorization.Scheme;
-            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("SetEvt", times.ToString(), equip_nos.ToString(), token);
+            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("SetEvt", times, equip_nos, token);
             return resultApi;
         }
         /// <summary>
@@ -164,7 +163,7 @@ namespace NorreLia.Net.Controllers
                 return NorreLia.Net.LibClass.ApiCode.Code1003(resultApi);     //必填项内容不能为空
 
             string token = Request.Headers.Authorization.Scheme;
-            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("SysEvt", times.ToString(), "", token);
+            resultApi = NorreLia.Net.LibClass.EventLib.EventQueryHistory("SysEvt", times, "", token);
             return resultApi;
         }
 

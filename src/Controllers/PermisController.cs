@@ -61,7 +61,7 @@ namespace NorreLia.Net.Controllers
             if (string.IsNullOrEmpty(update))
                 return ApiCode.Code1003(DT);
 
-            DT = PermissionLib.AddWebRole(update.ToString(), "GWAddinModule");
+            DT = PermissionLib.AddWebRole(update, "GWAddinModule");
             return DT;
         }
 
@@ -80,7 +80,7 @@ namespace NorreLia.Net.Controllers
             if (string.IsNullOrEmpty(update))
                 return ApiCode.Code1003(DT);
 
-            DT = PermissionLib.AddWebRole(update.ToString(), "GWEquipPages");
+            DT = PermissionLib.AddWebRole(update, "GWEquipPages");
             return DT;
         }
     }

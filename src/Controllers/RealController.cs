@@ -50,7 +50,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(equip_no))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetEquipItemState(equip_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetEquipItemState(equip_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -70,7 +70,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(ycp_no))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetEquipItemYCYXState(equip_no.ToString(), ycp_no.ToString(), "ycp", AuthorizationScheme);
+            dataResult = RealTimeLib.GetEquipItemYCYXState(equip_no, ycp_no, "ycp", AuthorizationScheme);
             return dataResult;
         }
 
@@ -90,7 +90,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(yxp_no))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetEquipItemYCYXState(equip_no.ToString(), yxp_no.ToString(), "yxp", AuthorizationScheme);
+            dataResult = RealTimeLib.GetEquipItemYCYXState(equip_no, yxp_no, "yxp", AuthorizationScheme);
             return dataResult;
         }
 
@@ -111,7 +111,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.ExpressionEval(expression.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.ExpressionEval(expression, AuthorizationScheme);
             return dataResult;
         }
 
@@ -135,7 +135,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SetupsCommand(equip_no.ToString(), main_instr.ToString(), mino_instr.ToString(), value.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.SetupsCommand(equip_no, main_instr, mino_instr, value, AuthorizationScheme);
             return dataResult;
         }
 
@@ -157,7 +157,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SetupsCommand1(equip_no.ToString(), set_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.SetupsCommand1(equip_no, set_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -180,7 +180,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SetupsCommand2(equip_no.ToString(), set_no.ToString(), value.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.SetupsCommand2(equip_no, set_no, value, AuthorizationScheme);
             return dataResult;
         }
         /// <summary>
@@ -204,7 +204,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SetupsCommand3(equip_no.ToString(), main_instr.ToString(), mino_instr.ToString(), value.ToString(), type.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.SetupsCommand3(equip_no, main_instr, mino_instr, value, type, AuthorizationScheme);
             return dataResult;
         }
 
@@ -228,7 +228,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SetupsCommand4(equip_no.ToString(), main_instr.ToString(), mino_instr.ToString(), value.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.SetupsCommand4(equip_no, main_instr, mino_instr, value, AuthorizationScheme);
             return dataResult;
         }
 
@@ -249,7 +249,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSystemConfig("Equip", equip_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSystemConfig("Equip", equip_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -270,7 +270,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSystemConfig("ycp", equip_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSystemConfig("ycp", equip_no, AuthorizationScheme);
             return dataResult;
         }
         /// <summary>
@@ -291,7 +291,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSingleConfig("ycp", equip_no.ToString(), ycp_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSingleConfig("ycp", equip_no, ycp_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -312,7 +312,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSystemConfig("yxp", equip_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSystemConfig("yxp", equip_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -334,7 +334,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSingleConfig("yxp", equip_no.ToString(), yxp_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSingleConfig("yxp", equip_no, yxp_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -353,7 +353,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(equip_no))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSystemConfig("SetParm", equip_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSystemConfig("SetParm", equip_no, AuthorizationScheme);
             return dataResult;
         }
         /// <summary>
@@ -374,7 +374,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dataResult);
             }
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetSingleConfig("SetParm", equip_no.ToString(), set_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetSingleConfig("SetParm", equip_no, set_no, AuthorizationScheme);
             return dataResult;
         }
 
@@ -437,7 +437,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(update))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SystemSetupsChange(update.ToString(), "Equip", AuthorizationScheme);
+            dataResult = RealTimeLib.SystemSetupsChange(update, "Equip", AuthorizationScheme);
             return dataResult;
         }
 
@@ -456,7 +456,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(update))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SystemSetupsChange(update.ToString(), "ycp", AuthorizationScheme);
+            dataResult = RealTimeLib.SystemSetupsChange(update, "ycp", AuthorizationScheme);
             return dataResult;
         }
 
@@ -475,7 +475,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(update))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SystemSetupsChange(update.ToString(), "yxp", AuthorizationScheme);
+            dataResult = RealTimeLib.SystemSetupsChange(update, "yxp", AuthorizationScheme);
             return dataResult;
         }
 
@@ -494,7 +494,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(update))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.SystemSetupsChange(update.ToString(), "SetParm", AuthorizationScheme);
+            dataResult = RealTimeLib.SystemSetupsChange(update, "SetParm", AuthorizationScheme);
             return dataResult;
         }
 
@@ -516,7 +516,7 @@ namespace NorreLia.Net.Controllers
             if (String.IsNullOrEmpty(begin_time) || String.IsNullOrEmpty(end_time) || String.IsNullOrEmpty(equip_no) || String.IsNullOrEmpty(ycp_no))
                 return ApiCode.Code1003(dataResult);
             var AuthorizationScheme = Request.Headers.Authorization.Scheme;
-            dataResult = RealTimeLib.GetHistoryYCP(begin_time.ToString(), end_time.ToString(), equip_no.ToString(), ycp_no.ToString(), AuthorizationScheme);
+            dataResult = RealTimeLib.GetHistoryYCP(begin_time, end_time, equip_no, ycp_no, AuthorizationScheme);
             return dataResult;
         }
     }

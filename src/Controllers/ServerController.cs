@@ -67,9 +67,6 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(dr);
             }
 
-            username = username.ToString();
-            userpwd = userpwd.ToString();
-
             //为登陆信息预留空格
             int leftUserNameL = 16 - username.Length;
             int leftUserPwdL = 32 - userpwd.Length;
@@ -123,9 +120,6 @@ namespace NorreLia.Net.Controllers
             {
                 return ApiCode.Code1003(dr);
             }
-
-            username = username.ToString();
-            userpwd = userpwd.ToString();
 
             //为登陆信息预留空格
             int leftUserNameL = 16 - username.Length;

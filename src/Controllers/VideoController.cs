@@ -37,7 +37,7 @@ namespace NorreLia.Net.Controllers
             }
 
             string token = Request.Headers.Authorization.Scheme;
-            result = VideoLib.VideoInfor(eqpNo.ToString(), token);
+            result = VideoLib.VideoInfor(eqpNo, token);
 
             return result;
         }

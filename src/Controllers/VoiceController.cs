@@ -24,7 +24,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(result);
             }
 
-            result = VoiceLib.VoiceControl(data_byte.ToString(),"byte");
+            result = VoiceLib.VoiceControl(data_byte,"byte");
             return result;
         }
 
@@ -45,7 +45,7 @@ namespace NorreLia.Net.Controllers
                 return ApiCode.Code1003(result);
             }
 
-            result = VoiceLib.VoiceControl(data_string.ToString(),"string");
+            result = VoiceLib.VoiceControl(data_string,"string");
             return result;
         }
     }

@@ -32,7 +32,7 @@ namespace NorreLia.Net.LibClass
                     xmlsdoc.Load(xmlsstream);
                     string xmlStr = xmlsdoc.DocumentElement.InnerXml;
 
-                    GWEquipTreeItem gwequiptreeitem = Libs.meth.DeserializeObject<GWEquipTreeItem>(xmlStr); ;
+                    GWEquipTreeItem gwequiptreeitem = Libs.meth.DeserializeObject<GWEquipTreeItem>(xmlStr);
 
                     if ((string)result.data == "true")
                     {
@@ -581,8 +581,7 @@ namespace NorreLia.Net.LibClass
                             sqlStr = "select * from SetParm where " + conditionStr + " order by equip_no,set_no asc";
                         }
 
-                        DataTable datatable = new DataTable();
-                        datatable = DataCenter.db_proxy.GetDataTableFromSQL(sqlStr);
+                        DataTable datatable = DataCenter.db_proxy.GetDataTableFromSQL(sqlStr);
                         result.data = datatable;
                     }
                 }
@@ -636,8 +635,7 @@ namespace NorreLia.Net.LibClass
                             sqlStr = "select * from SetParm where equip_no=" + equip_no + " and set_no=" + setNoValue + " order by equip_no,set_no asc";
                         }
 
-                        DataTable datatable = new DataTable();
-                        datatable = DataCenter.db_proxy.GetDataTableFromSQL(sqlStr);
+                        DataTable datatable = DataCenter.db_proxy.GetDataTableFromSQL(sqlStr);
                         result.data = datatable;
                     }
                 }

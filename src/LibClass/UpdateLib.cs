@@ -18,7 +18,7 @@ namespace NorreLia.Net.LibClass
             try
             {
                 Version serverVersion = null;
-                Version localVersion = new Version(System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
+                Version localVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
                 string updateAddr = System.Configuration.ConfigurationManager.AppSettings["UpdateAddress"];
                 if(updateAddr==""||updateAddr==null)
                 {
