@@ -64,10 +64,10 @@ namespace NorreLia.Net.LibClass
             DataResult dataResult = new DataResult();
             try
             {
-                byte[] tt = DataCenter.proxy.GetImageFromSvr(zcid);
-                if (tt != null)
+                byte[] image = DataCenter.proxy.GetImageFromSvr(zcid);
+                if (image != null)
                 {
-                    dataResult.data = Convert.ToBase64String(tt);
+                    dataResult.data = Convert.ToBase64String(image);
                 }
                 else
                 {

@@ -11,8 +11,8 @@ namespace NorreLia.Net.LibClass
          private static  bool PushInit()
         {
             try {
-               string SQL = "select count(*) from GW_PushMessage where id='xxx'";
-               DataTable dtb = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(SQL);
+               string selectSql = "select count(*) from GW_PushMessage where id='xxx'";
+               DataTable dtb = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(selectSql);
                 if (dtb == null)
                 {
                 string sql = "CREATE TABLE GW_PushMessage("; 
@@ -67,8 +67,8 @@ namespace NorreLia.Net.LibClass
                     string userName = df.message;
 
                     string sql = "";
-                   string SQL = "select * from GW_PushMessage where id='" + SqlEscape(id) + "'";
-                   DataTable dtb = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(SQL);
+                   string selectSql = "select * from GW_PushMessage where id='" + SqlEscape(id) + "'";
+                   DataTable dtb = AlarmCenter.DataCenter.DataCenter.db_proxy.GetDataTableFromSQL(selectSql);
                     if (dtb == null || dtb.Rows.Count < 1)
                     {
                         sql = "insert into GW_PushMessage(id,name,phoneName,phoneModel,phoneVersion) values('" + SqlEscape(id) + "','" + SqlEscape(userName) + "','" + SqlEscape(phoneName) + "','" + SqlEscape(phoneModel) + "','" + SqlEscape(phoneVersion) + "')";
